@@ -36,6 +36,35 @@ public class FPSChat : MonoBehaviour {
 	}
 
 
+	public void OnGUI()
+	{
+		if (showChat){
+			GUI.skin = skin;
+			window = GUI.Window(5, window, GlobalChatWindow, string.Empty);
+		}
+	}
+
+
+	public void GlobalChatWindow(int id)
+	{
+		int y = 5;
+		foreach (FPSChatEntry entry in chatEntries){
+			if (entry.name == string.Empty){
+				GUI.Label(new Rect(10, y, width - 20, 20), entry.text);
+			}
+			else {
+				GUI.Label(new Rect(10, y, width - 20, 20), RuntimeServices.op_Addition(entry.name, ": " + entry.text));
+			}
+			y += 20;
+		}
+		// Enter sends the line; an empty one is not sent.
+		if (Event.current.type == EventType.KeyDown && Event.current.keyCode == KeyCode.Return && inputField.Length > 0){
+			HitEnter(inputField);
+		}
+		inputField = GUI.TextField(new Rect(10, height - 30, width - 20, 20), inputField);
+	}
+
+
 	public void CloseChatWindow()
 	{
 		showChat = false;

@@ -360,7 +360,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
     }
 
     [UnityEngine.RPC]
-    public virtual void SetAnimation(byte a)
+    public virtual void SetAnimation(int a)
     {
         switch (a)
         {

@@ -56,12 +56,16 @@ public class Turial : MonoBehaviour
 	
 	[RPC]
 	 public virtual void  _Start (){
-		// The turret deactivates itself on start; its coroutine is still started here.
-		gameObject.active = false;
+		// The turret switches itself on and starts its loop.
+		gameObject.active = true;
 		this.dead = false;
 		this.fire = false;
 		this.life = 400;
 		StartCoroutine(this._Update());
+	}
+	
+	public virtual void  Start (){
+		this._Start();
 	}
 	
 	[RPC]
@@ -142,6 +146,7 @@ public class Turial : MonoBehaviour
 			this.projectile.p_life = p_life;
 			this.projectile.p_s_life = p_life;
 			this.projectile.p_energy = damage;
+			this.projectile.p_ismine = true;
 			
 			//	передаем менеджеру снарядов
 			this.Projectile_manager_script.Add_projectile(projectile);

@@ -92,9 +92,9 @@ public virtual void  Creat_body (){
 		
 		
 		public virtual void  Take_cel (){
-		// Random.Range with int bounds excludes the upper bound, so it returns 0..2 and the test
-		// "> 2" is never true; perf_cel therefore always becomes baza_vragi here.
-		if (! (Random.Range(0, 3) > 2)) {
+		// Random.Range with int bounds excludes the upper bound, so it returns 0..3 and the store
+		// (sklad) is the target one time in four, baza_vragi otherwise.
+		if (! (Random.Range(0, 4) > 2)) {
 			perf_cel = baza_vragi;
 		}
 		else 
