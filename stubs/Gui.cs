@@ -134,10 +134,21 @@ namespace UnityEngine
     public class Renderer : Component { public bool enabled = true; }
     public class TextMesh : Component { public string text = ""; }
 
+    /// <summary>Playing a clip puts the bones below back in the pose they had when the model was made.</summary>
     public class Animation : Behaviour
     {
         public string playing;
-        public bool Play(string clip) { playing = clip; return true; }
+        readonly List<(Transform, Vector3, Quaternion)> pose = new List<(Transform, Vector3, Quaternion)>();
+        void Awake()
+        {
+            foreach (var t in gameObject.GetComponentsInChildren<Transform>().Skip(1)) pose.Add((t, t.localPosition, t.localRotation));
+        }
+        public bool Play(string clip)
+        {
+            playing = clip;
+            foreach (var (t, p, r) in pose) { t.localPosition = p; t.localRotation = r; }
+            return true;
+        }
         public void Stop() { playing = null; }
         public bool IsPlaying(string clip) => playing == clip;
     }
