@@ -129,7 +129,6 @@ namespace UnityEngine
             foreach (var p in leaving)
             {
                 p.session = null;
-                p.player = 0;
                 p.inbox.Clear();
                 Peer.Current = p;
                 p.Broadcast("OnDisconnectedFromServer");
