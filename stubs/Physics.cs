@@ -117,6 +117,10 @@ namespace UnityEngine
             .Where(o => o.active && (mask & (1 << o.layer)) != 0)
             .SelectMany(o => o.components).OfType<Collider>().Where(c => c.live);
 
+        /// <summary>The live colliders in the mask with their boxes, worked out once.</summary>
+        static List<(Collider c, Vector3 lo, Vector3 hi)> Boxes(Peer peer, int mask) =>
+            Colliders(peer, mask).Select(c => { var m = c.middle; var h = c.half; return (c, m - h, m + h); }).ToList();
+
         public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int mask) =>
             Raycast(ray.origin, ray.direction, out hit, distance, mask);
 
@@ -126,9 +130,8 @@ namespace UnityEngine
             var dir = direction.normalized;
             float best = distance;
             bool found = false;
-            foreach (var c in Colliders(Peer.Current, mask))
+            foreach (var (c, lo, hi) in Boxes(Peer.Current, mask))
             {
-                Vector3 lo = c.min, hi = c.max;
                 if (Inside(origin, lo, hi)) continue;
                 float near = 0, far = best;
                 int axis = -1;
@@ -167,10 +170,10 @@ namespace UnityEngine
         static bool Inside(Vector3 p, Vector3 lo, Vector3 hi) =>
             p.x > lo.x && p.x < hi.x && p.y > lo.y && p.y < hi.y && p.z > lo.z && p.z < hi.z;
 
-        static bool Overlap(Collider a, Collider b, int skip = -1)
+        static bool Overlap(Vector3 alo, Vector3 ahi, Vector3 blo, Vector3 bhi, int skip = -1)
         {
             for (int i = 0; i < 3; i++)
-                if (i != skip && (a.min[i] >= b.max[i] - 1e-4f || a.max[i] <= b.min[i] + 1e-4f)) return false;
+                if (i != skip && (alo[i] >= bhi[i] - 1e-4f || ahi[i] <= blo[i] + 1e-4f)) return false;
             return true;
         }
 
@@ -178,26 +181,29 @@ namespace UnityEngine
         internal static CollisionFlags Sweep(Collider self, Vector3 motion, List<Collider> hits)
         {
             var flags = CollisionFlags.None;
-            var solid = Colliders(self.gameObject.peer, -1).Where(c => !c.isTrigger && Collide(self, c)).ToList();
+            var solid = Boxes(self.gameObject.peer, -1).Where(b => !b.c.isTrigger && Collide(self, b.c)).ToList();
             foreach (int axis in new[] { 0, 2, 1 })
             {
                 float m = motion[axis];
                 if (Math.Abs(m) < 1e-7f) continue;
-                Collider stop = null;
-                foreach (var c in solid.Where(c => Overlap(self, c, axis)))
+                Vector3 lo = self.min, hi = self.max;
+                float Gap((Collider c, Vector3 lo, Vector3 hi) b) => motion[axis] > 0 ? b.lo[axis] - hi[axis] : b.hi[axis] - lo[axis];
+                var beside = solid.Where(b => Overlap(lo, hi, b.lo, b.hi, axis)).ToList();
+                bool stop = false;
+                foreach (var b in beside)
                 {
-                    float gap = m > 0 ? c.min[axis] - self.max[axis] : c.max[axis] - self.min[axis];
+                    float gap = Gap(b);
                     if (m > 0 ? gap >= -1e-3f && gap < m : gap <= 1e-3f && gap > m)
                     {
                         m = m > 0 ? Math.Max(0, gap) : Math.Min(0, gap);
-                        stop = c;
+                        stop = true;
                     }
                 }
                 var p = self.transform.position;
                 p[axis] += m;
                 self.transform.position = p;
-                if (stop == null) continue;
-                hits.AddRange(solid.Where(c => Overlap(self, c, axis) && Math.Abs(motion[axis] > 0 ? c.min[axis] - self.max[axis] : c.max[axis] - self.min[axis]) < 1e-3f));
+                if (!stop) continue;
+                hits.AddRange(beside.Where(b => Math.Abs(Gap(b) - m) < 1e-3f).Select(b => b.c));
                 flags |= axis != 1 ? CollisionFlags.Sides : motion.y < 0 ? CollisionFlags.Below : CollisionFlags.Above;
             }
             return flags;
@@ -221,13 +227,14 @@ namespace UnityEngine
                 }
                 body.velocity = v;
             }
-            var all = Colliders(peer, -1).ToList();
+            var all = Boxes(peer, -1);
+            var moving = all.Select(b => b.c.moving).ToList();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < all.Count; i++)
                 for (int j = i + 1; j < all.Count; j++)
                 {
-                    Collider a = all[i], b = all[j];
-                    if ((a.isTrigger || b.isTrigger) && (a.moving || b.moving) && Collide(a, b) && Overlap(a, b)) now.Add((a, b));
+                    var (a, b) = (all[i], all[j]);
+                    if ((a.c.isTrigger || b.c.isTrigger) && (moving[i] || moving[j]) && Overlap(a.lo, a.hi, b.lo, b.hi) && Collide(a.c, b.c)) now.Add((a.c, b.c));
                 }
             foreach (var (a, b) in now.Where(p => !peer.touching.Contains(p)).ToList())
             {
