@@ -165,7 +165,7 @@ public static class Arena
 
         var player = Obj("player", Vector3.zero, null, 10, "Player");
         var (model, gun, ragdoll) = Character(player);
-        player.AddComponent<NetworkView>();
+        player.AddComponent<NetworkView>().observed = player.transform;
         var walker = player.AddComponent<FPSWalker>();
         walker._model = model;
         walker.gun = gun;

@@ -36,7 +36,7 @@ namespace UnityEngine
         public Vector3 position;
         public Quaternion rotation;
         public NetworkViewID[] ids;
-        public bool destroy;
+        public bool destroy, state;
     }
 
     internal class Session
@@ -52,6 +52,8 @@ namespace UnityEngine
     public class NetworkView : Behaviour
     {
         public NetworkViewID viewID;
+        /// <summary>What the owner's frames copy to the other peers: here a transform's position and rotation.</summary>
+        public Component observed;
         public bool isMine => viewID.owner == Peer.Current.player;
 
         public void RPC(string name, RPCMode mode, params object[] args)
@@ -189,6 +191,10 @@ namespace UnityEngine
             }
             while (peer.queueRunning && peer.inbox.Count > 0 && peer.levelToLoad < 0)
                 Receive(peer, peer.inbox.Dequeue(), null);
+            if (peer.session == null) return;
+            foreach (var v in peer.objects.Where(o => o.active).SelectMany(o => o.components).OfType<NetworkView>().ToList())
+                if (v.observed is Transform t && v.isMine)
+                    ToOthers(peer, new NetMessage { view = v.viewID.id, position = t.position, rotation = t.rotation, state = true }, false);
         }
 
         internal static void Receive(Peer peer, NetMessage m, NetworkView view)
@@ -207,6 +213,12 @@ namespace UnityEngine
                 return;
             }
             if (m.destroy) { Object.Destroy(view.gameObject); return; }
+            if (m.state)
+            {
+                view.observed.transform.position = m.position;
+                view.observed.transform.rotation = m.rotation;
+                return;
+            }
             bool found = false;
             foreach (var c in view.gameObject.components.OfType<MonoBehaviour>().ToList())
             {

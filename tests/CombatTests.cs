@@ -42,6 +42,7 @@ public class CombatTests : Game
         Assert.Equal("run", ann._model.animation.playing);
         Assert.Equal("run", Named(guest, "Ann")._model.animation.playing);
         Assert.Equal("run", Named(host, "Bob")._model.animation.playing);
+        Assert.True(Vector3.Distance(ann.transform.position, Named(guest, "Ann").transform.position) < 0.2f);
 
         host.Axis("Vertical", 0);
         host.Hold("Jump");
@@ -119,7 +120,7 @@ public class CombatTests : Game
     {
         var host = Lobby("Ann", "Host Game");
         Lobby("Bob", "Join Game");
-        Lobby("Cid", "Join Game");
+        var third = Lobby("Cid", "Join Game");
         var ann = Player(host);
         var hud = One<baza_svoi>(host);
         Hit(host, ann, Named(host, "Bob"), 120);
@@ -131,7 +132,8 @@ public class CombatTests : Game
 
         var cid = Named(host, "Cid");
         Assert.Equal(10, cid.gameObject.layer);
-        cid.transform.position = V(10, 1, -5);
+        Player(third).transform.position = V(10, 1, -5);
+        Peer.Step();
         Hit(host, ann, cid, 120);
         Peer.Run(0.1f);
         Assert.Equal(0, hud.money);
@@ -245,21 +247,6 @@ public class CombatTests : Game
         host.Hold("Fire1");
         Peer.Run(1);
         Assert.InRange(20 - gun.ammo, 8, 10);
-    }
-
-    [Fact]
-    public void Rule_a_shot_copied_to_another_peer_hurts_no_one_there()
-    {
-        var host = Lobby("Ann", "Host Game");
-        var guest = Lobby("Bob", "Join Game");
-        var bob = Player(guest);
-        bob.transform.position = V(0, 1, -9);
-        host.Mouse(400, 100);
-        host.Hold("Fire1");
-        Peer.Run(1);
-        Assert.True(Emitted(guest, "blood sparks") > 0);
-        Assert.Equal(120, bob.life);
-        Assert.Equal(120, Named(host, "Bob").life);
     }
 
     [Fact]

@@ -144,7 +144,7 @@ public class ItemTests : Game
         Assert.True(Vector3.Distance(at, player.transform.position) > 3.5f);
         var crate = host.objects.Single(o => o.name == "crate");
         crate.transform.position = at + new Vector3(0, 0.3f, 2);
-        red.transform.position = at + new Vector3(2, 0.8f, 0);
+        Player(client).transform.position = at + new Vector3(2, 0.8f, 0);
         red.life = 100;
         Peer.Run(2.9f);
         Assert.True(bomb);
