@@ -157,11 +157,10 @@ namespace UnityEngine
     {
         public AudioClip clip;
         float until = -1;
-        public int oneShots;
         public bool isPlaying => clip != null && Time.time < until;
         public void Play() { until = Time.time + (clip ? clip.length : 0); }
         public void Stop() { until = -1; }
-        public void PlayOneShot(AudioClip clip) { oneShots++; }
+        public void PlayOneShot(AudioClip clip) { }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
     }
 

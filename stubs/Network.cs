@@ -8,7 +8,6 @@ using System.Reflection;
 namespace UnityEngine
 {
     public enum RPCMode { Server, Others, All, OthersBuffered = 5, AllBuffered = 6 }
-    public enum NetworkPeerType { Disconnected, Server, Client, Connecting }
 
     public struct NetworkPlayer
     {
@@ -82,7 +81,6 @@ namespace UnityEngine
         public static bool isMessageQueueRunning { get => Peer.Current.queueRunning; set => Peer.Current.queueRunning = value; }
         public static bool isServer => Peer.Current.session?.server == Peer.Current;
         public static bool isClient => Peer.Current.session != null && !isServer;
-        public static NetworkPeerType peerType => isServer ? NetworkPeerType.Server : isClient ? NetworkPeerType.Client : NetworkPeerType.Disconnected;
         public static NetworkPlayer player => new NetworkPlayer { id = Peer.Current.player };
         public static NetworkPlayer[] connections
         {

@@ -46,7 +46,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -96,8 +95,6 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type) =>
             Tree().SelectMany(o => o.components).Where(c => type.IsInstanceOfType(c)).ToArray();
         public T[] GetComponentsInChildren<T>() where T : Component => GetComponentsInChildren(typeof(T)).Cast<T>().ToArray();
-
-        public void SendMessage(string message, object value, SendMessageOptions options) => SendMessage(message, new[] { value }, options == SendMessageOptions.RequireReceiver);
 
         internal void SendMessage(string message, object[] args, bool require)
         {

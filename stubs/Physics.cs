@@ -29,12 +29,6 @@ namespace UnityEngine
         internal override Vector3 middle => transform.position + center;
     }
 
-    public class SphereCollider : Collider
-    {
-        public float radius = 0.5f;
-        internal override Vector3 half => new Vector3(radius, radius, radius);
-    }
-
     public class CharacterController : Collider
     {
         public float radius = 0.5f;
@@ -62,9 +56,7 @@ namespace UnityEngine
     {
         public bool isKinematic;
         public Vector3 velocity;
-        public float mass = 1;
-
-        public void AddForce(Vector3 force) { velocity += force * (Time.deltaTime / mass); }
+        public void AddForce(Vector3 force) { velocity += force * Time.deltaTime; }
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) { AddForce(force); }
         public void AddExplosionForce(float force, Vector3 position, float radius, float upwards)
         {
