@@ -62,7 +62,6 @@ namespace UnityEngine
                 if (isActive == value) return;
                 isActive = value;
                 if (!value) foreach (var b in components.OfType<MonoBehaviour>()) b.StopAllCoroutines();
-                else if (inScene && peer.toAwake.Any(c => c.gameObject == this)) peer.AwakePending();
             }
         }
 

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: not Unity's code. A Peer is one running copy of the game (the host's
 // side, not Unity API): its scene, PlayerPrefs, input, screen, GUI record, log and network end.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -192,10 +191,10 @@ namespace UnityEngine
         }
 
         /// <summary>Sends a message to every component of every active scene object.</summary>
-        internal void Broadcast(string message, params object[] args)
+        internal void Broadcast(string message)
         {
             foreach (var o in objects.Where(o => o.active).ToList())
-                o.SendMessage(message, args, false);
+                o.SendMessage(message, new object[0], false);
         }
 
         internal static MethodInfo Method(Type type, string name, int count)
@@ -215,11 +214,7 @@ namespace UnityEngine
         {
             var m = Method(target.GetType(), name, args.Length);
             if (m == null) return false;
-            Guard(() =>
-            {
-                var result = m.Invoke(target, args);
-                if (result is IEnumerator routine && target is MonoBehaviour b) b.StartCoroutine(routine);
-            });
+            Guard(() => m.Invoke(target, args));
             return true;
         }
 
