@@ -1,5 +1,5 @@
-// Stand-in for the Boo and UnityScript runtimes that the Unity engine ships and that code decompiled
-// from UnityScript calls: not their code.
+// Stand-in for the Unity engine: not Unity's code. The Boo and UnityScript runtimes that the engine
+// ships and that code decompiled from UnityScript calls.
 using System;
 using System.Collections;
 
