@@ -130,16 +130,16 @@ public static class Arena
         Physics.IgnoreLayerCollision(9, 13, true);
 
         Solid("ground", V(0, -0.5f, 0), V(60, 1, 40), 8);
-        Solid("wall north", V(0, 2, 20.5f), V(62, 4, 1), 8);
-        Solid("wall south", V(0, 2, -20.5f), V(62, 4, 1), 8);
-        Solid("wall east", V(30.5f, 2, 0), V(1, 4, 40), 8);
-        Solid("wall west", V(-30.5f, 2, 0), V(1, 4, 40), 8);
+        Solid("wall north", V(0, 5, 20.5f), V(62, 10, 1), 8);
+        Solid("wall south", V(0, 5, -20.5f), V(62, 10, 1), 8);
+        Solid("wall east", V(30.5f, 5, 0), V(1, 10, 40), 8);
+        Solid("wall west", V(-30.5f, 5, 0), V(1, 10, 40), 8);
         Solid("pillar", V(0, 1.5f, 0), V(2, 3, 2), 8);
 
         var camera = Obj("Main Camera", V(0, 14, -14), null, 17, "MainCamera");
         camera.AddComponent<Camera>();
         camera.AddComponent<Rigidbody>().isKinematic = true;
-        Box(camera, V(1, 1, 1));
+        Box(camera, V(1, 1, 1), true);
 
         var skin = new GUISkin("chat skin");
         var greenText = Label(peer, "name_green");
