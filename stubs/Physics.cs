@@ -105,13 +105,11 @@ namespace UnityEngine
         static bool Collide(Collider a, Collider b) =>
             a != b && !ignored.Contains((a, b)) && !ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer));
 
-        static IEnumerable<Collider> Colliders(Peer peer, int mask) => peer.objects
-            .Where(o => o.active && (mask & (1 << o.layer)) != 0)
-            .SelectMany(o => o.components).OfType<Collider>().Where(c => c.live);
-
         /// <summary>The live colliders in the mask with their boxes, worked out once.</summary>
-        static List<(Collider c, Vector3 lo, Vector3 hi)> Boxes(Peer peer, int mask) =>
-            Colliders(peer, mask).Select(c => { var m = c.middle; var h = c.half; return (c, m - h, m + h); }).ToList();
+        static List<(Collider c, Vector3 lo, Vector3 hi)> Boxes(Peer peer, int mask) => peer.objects
+            .Where(o => o.active && (mask & (1 << o.layer)) != 0)
+            .SelectMany(o => o.components).OfType<Collider>().Where(c => c.live)
+            .Select(c => { var m = c.middle; var h = c.half; return (c, m - h, m + h); }).ToList();
 
         public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int mask) =>
             Raycast(ray.origin, ray.direction, out hit, distance, mask);
@@ -152,12 +150,12 @@ namespace UnityEngine
             Raycast(start, end - start, out hit, (end - start).magnitude, mask);
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int mask) =>
-            Colliders(Peer.Current, mask).Where(c =>
+            Boxes(Peer.Current, mask).Where(b =>
             {
                 var p = position;
-                for (int i = 0; i < 3; i++) p[i] = Math.Clamp(p[i], c.min[i], c.max[i]);
+                for (int i = 0; i < 3; i++) p[i] = Math.Clamp(p[i], b.lo[i], b.hi[i]);
                 return (p - position).sqrMagnitude <= radius * radius;
-            }).ToArray();
+            }).Select(b => b.c).ToArray();
 
         static bool Inside(Vector3 p, Vector3 lo, Vector3 hi) =>
             p.x > lo.x && p.x < hi.x && p.y > lo.y && p.y < hi.y && p.z > lo.z && p.z < hi.z;
