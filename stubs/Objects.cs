@@ -155,8 +155,6 @@ namespace UnityEngine
             {
                 var copy = new GameObject(source.name) { tag = source.tag, layer = source.layer, isActive = source.isActive };
                 map[source] = copy;
-                peer.objects.Remove(copy);
-                peer.objects.Add(copy);
                 foreach (var c in source.components)
                 {
                     var cc = c is Transform ? copy.transform : (Component)Activator.CreateInstance(c.GetType());
@@ -179,9 +177,9 @@ namespace UnityEngine
                 for (var t = src.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField)))) continue;
+                        if (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
                         var value = f.GetValue(src);
-                        if (value is Array a && !(value is string))
+                        if (value is Array a)
                         {
                             var b = (Array)a.Clone();
                             for (int i = 0; i < b.Length; i++) b.SetValue(Remap(b.GetValue(i)), i);

@@ -78,6 +78,16 @@ public class ItemTests : Game
         return (gun, bag);
     }
 
+    /// <summary>The market open, with that much money.</summary>
+    static (baza_svoi, shooting) Market(Peer host, int money)
+    {
+        var baza = One<baza_svoi>(host);
+        baza.showmenu = true;
+        baza.money = money;
+        Peer.Step();
+        return (baza, Player(host).gun.GetComponent<shooting>());
+    }
+
     static void Cell(Peer peer, int cell)
     {
         var bar = peer.gui.Single(g => g.kind == "Toolbar").rect;
@@ -89,12 +99,8 @@ public class ItemTests : Game
     public void J13_the_market_sells_guns_bombs_and_mines_and_closes()
     {
         var host = Lobby("Ann", "Host Game");
-        var baza = One<baza_svoi>(host);
-        var gun = Player(host).gun.GetComponent<shooting>();
         Assert.False(Shown(host, "________MARKET________"));
-        baza.showmenu = true;
-        baza.money = 1600;
-        Peer.Step();
+        var (baza, gun) = Market(host, 1600);
 
         Cell(host, 1);
         Assert.Equal((1, 1100), (gun._gun_id, baza.money));
@@ -345,11 +351,7 @@ public class ItemTests : Game
     public void J13_rule_buying_without_enough_money_changes_nothing()
     {
         var host = Lobby("Ann", "Host Game");
-        var baza = One<baza_svoi>(host);
-        var gun = Player(host).gun.GetComponent<shooting>();
-        baza.showmenu = true;
-        baza.money = 999;
-        Peer.Step();
+        var (baza, gun) = Market(host, 999);
         Cell(host, 2);
         Assert.Equal((0, 999), (gun._gun_id, baza.money));
         Assert.True(Shown(host, "20/20"));
