@@ -154,6 +154,7 @@ public static class Arena
         peer.Prefab(bag).AddComponent<flag>().enabled = false;
 
         var bomb = Body(peer, "bomb", "bomb", 15, 0.4f);
+        bomb.networkView.observed = bomb.transform;
         var dinamit = bomb.AddComponent<dinamit>();
         dinamit._model = Obj("bomb model", Vector3.zero, bomb);
         dinamit._model.AddComponent<Renderer>();

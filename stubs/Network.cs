@@ -74,7 +74,7 @@ namespace UnityEngine
     public static class Network
     {
         static readonly Dictionary<int, Session> servers = new Dictionary<int, Session>();
-        static int nextView;
+        static int nextView = 1000;
 
         internal static void Reset() { servers.Clear(); nextView = 1000; MasterServer.hosts.Clear(); }
 

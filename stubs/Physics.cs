@@ -204,18 +204,24 @@ namespace UnityEngine
         {
             foreach (var body in peer.objects.Where(o => o.active).Select(o => o.GetComponent<Rigidbody>()).Where(b => b && !b.isKinematic).ToList())
             {
+                // each body moves by itself: the free bodies below it in the hierarchy keep their place
+                var below = body.gameObject.GetComponentsInChildren<Rigidbody>().Where(b => b != body && !b.isKinematic).Select(b => (b.transform, b.transform.position)).ToList();
                 body.velocity += gravity * Time.deltaTime;
                 var c = body.collider;
-                if (c == null || !c.live) { body.transform.position += body.velocity * Time.deltaTime; continue; }
-                var flags = Sweep(c, body.velocity * Time.deltaTime, new List<Collider>());
-                var v = body.velocity;
-                if ((flags & CollisionFlags.Sides) != 0) { v.x = 0; v.z = 0; }
-                if ((flags & (CollisionFlags.Below | CollisionFlags.Above)) != 0)
+                if (c == null || !c.live) body.transform.position += body.velocity * Time.deltaTime;
+                else
                 {
-                    v.y = 0;
-                    v.x *= 0.9f; v.z *= 0.9f;
+                    var flags = Sweep(c, body.velocity * Time.deltaTime, new List<Collider>());
+                    var v = body.velocity;
+                    if ((flags & CollisionFlags.Sides) != 0) { v.x = 0; v.z = 0; }
+                    if ((flags & (CollisionFlags.Below | CollisionFlags.Above)) != 0)
+                    {
+                        v.y = 0;
+                        v.x *= 0.9f; v.z *= 0.9f;
+                    }
+                    body.velocity = v;
                 }
-                body.velocity = v;
+                foreach (var (t, p) in below) t.position = p;
             }
             var all = Boxes(peer, -1);
             var moving = all.Select(b => b.c.moving).ToList();
