@@ -50,7 +50,7 @@ public class ColectFlag : MonoBehaviour
             Network.Destroy(hit.gameObject);
             Network.RemoveRPCs(((NetworkView)hit.gameObject.GetComponent(typeof(NetworkView))).viewID);
             this._audio.Play();
-            this.fpswalker.GetLife(50f);
+            this.networkView.RPC("GetLife", RPCMode.All, 50f);
         }
         // A carried flag blocks picking up flags and bombs, but not medkits.
         if (!this.flag_on && !RuntimeServices.EqualityOperator(hit, null))
@@ -68,7 +68,7 @@ public class ColectFlag : MonoBehaviour
                     this.flag_on = true;
                     ((shooting)this.gunpoint.GetComponent(typeof(shooting))).flag_on = true;
                     ((shooting)this.gunpoint.GetComponent(typeof(shooting))).flag_go = hit.gameObject;
-                    ((shooting)this.gunpoint.GetComponent(typeof(shooting))).Hide_gun();
+                    this.gunpoint.networkView.RPC("Hide_gun", RPCMode.All, new object[0]);
                     hit.gameObject.networkView.RPC("GetBag", RPCMode.All, new object[] { this.fpswalker.gun.networkView.viewID });
 
                 }

@@ -146,7 +146,7 @@ public class Turial : MonoBehaviour
 			this.projectile.p_life = p_life;
 			this.projectile.p_s_life = p_life;
 			this.projectile.p_energy = damage;
-			this.projectile.p_ismine = true;
+			this.projectile.p_ismine = Network.isServer;
 			
 			//	передаем менеджеру снарядов
 			this.Projectile_manager_script.Add_projectile(projectile);

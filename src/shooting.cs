@@ -162,8 +162,8 @@ public class shooting : MonoBehaviour
     }
 
     /// <summary>
-    /// gun_enum 2 is the gun and 3 is the bomb. Case 2 dereferences clone_bomb without a null
-    /// check.
+    /// gun_enum 2 is the gun and 3 is the bomb. Case 2 checks clone_bomb, which only the owner
+    /// makes, as Hide_gun does.
     /// </summary>
     [RPC]
     public virtual void Show_gun()
@@ -176,7 +176,8 @@ public class shooting : MonoBehaviour
                 break;
             case 2:
                 this._gunmodel.renderer.enabled = true;
-                ((dinamit)this.clone_bomb.GetComponent(typeof(dinamit))).Visible(false);
+                if (this.clone_bomb)
+                    ((dinamit)this.clone_bomb.GetComponent(typeof(dinamit))).Visible(false);
                 break;
             default:
                 break;
@@ -461,15 +462,15 @@ public class shooting : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs on every client. Each one makes its own clone_bomb kinematic, then resets and reparents
-    /// the bomb named by its network ID.
+    /// Runs on every client. Each one makes the bomb named by its network ID kinematic, then resets
+    /// and reparents it.
     /// </summary>
     [RPC]
     public virtual void GetBomb(NetworkViewID bombID)
     {
         Transform transform = NetworkView.Find(bombID).transform;
-        this.clone_bomb.rigidbody.isKinematic = true;
-        this.clone_bomb.collider.isTrigger = true;
+        transform.rigidbody.isKinematic = true;
+        transform.collider.isTrigger = true;
         transform.rigidbody.velocity = Vector3.zero;
         transform.position = this.transform.position;
         transform.parent = this.transform;

@@ -4,8 +4,6 @@ using Xunit;
 
 public class CombatTests : Game
 {
-    static Vector3 V(float x, float y, float z) => new Vector3(x, y, z);
-
     /// <summary>The character wearing the name label, on that peer.</summary>
     static FPSWalker Named(Peer peer, string name) => All<NameText>(peer)
         .Single(l => l.GetComponent<TextMesh>().text == name)._target_tran.GetComponent<FPSWalker>();
@@ -13,15 +11,6 @@ public class CombatTests : Game
     static shooting Gun(Peer peer) => One<baza_svoi>(peer).player_gun;
 
     static int Emitted(Peer peer, string emitter) => All<ParticleEmitter>(peer).Single(e => e.name == emitter).emitted;
-
-    /// <summary>A bullet as shooting.Shoot makes it (bots and the turret fire with no shooter),
-    /// flying +x into the point from 3 m away.</summary>
-    static void Fire(Peer peer, GameObject shooter, Vector3 at, float energy)
-    {
-        Peer.Current = peer;
-        One<Projectile_manager>(peer).Add_projectile(
-            new Projectile(at - V(3, 0, 0), V(1000, 0, 0), 3, 3, energy, shooter, true));
-    }
 
     static void Hit(Peer peer, FPSWalker shooter, FPSWalker target, float energy) =>
         Fire(peer, shooter.gameObject, target.transform.position, energy);

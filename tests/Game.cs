@@ -47,5 +47,16 @@ public abstract class Game : System.IDisposable
     /// <summary>The peer's own player, as the HUD knows it.</summary>
     protected static FPSWalker Player(Peer peer) => One<baza_svoi>(peer).player;
 
+    protected static Vector3 V(float x, float y, float z) => new Vector3(x, y, z);
+
+    /// <summary>A bullet as shooting.Shoot makes it (bots and the turret fire with no shooter),
+    /// flying +x into the point from 3 m away.</summary>
+    protected static void Fire(Peer peer, GameObject shooter, Vector3 at, float energy)
+    {
+        Peer.Current = peer;
+        One<Projectile_manager>(peer).Add_projectile(
+            new Projectile(at - V(3, 0, 0), V(1000, 0, 0), 3, 3, energy, shooter, true));
+    }
+
     protected static bool Shown(Peer peer, string text) => peer.gui.Any(g => g.text == text);
 }

@@ -29,16 +29,22 @@ public class ItemTests : Game
         Assert.False(kit);
         Assert.DoesNotContain(client.objects, o => o.tag == "medickit");
         Assert.True(Shown(host, "170          0"));
+
+        Fire(client, Player(client).gameObject, Copy<FPSWalker>(client, player).transform.position, 12);
+        Peer.Run(0.1f);
+        Assert.Equal(158, player.life);
     }
 
     [Fact]
     public void J12_a_bag_is_carried_thrown_counted_at_home_and_pays()
     {
         var host = Lobby("Ann", "Host Game");
+        var client = Lobby("Bob", "Join Game");
         var (gun, bag) = PickUpBag(host);
         var baza = One<baza_svoi>(host);
         var bags = All<flag>(host);
         Assert.False(gun._gunmodel.renderer.enabled);
+        Assert.False(Copy<shooting>(client, gun)._gunmodel.renderer.enabled);
 
         host.Axis("Vertical", -1);
         Peer.Run(1.2f);
@@ -52,6 +58,7 @@ public class ItemTests : Game
         Peer.Run(1);
         Assert.Null(bag.transform.parent);
         Assert.True(gun._gunmodel.renderer.enabled);
+        Assert.True(Copy<shooting>(client, gun)._gunmodel.renderer.enabled);
         Assert.True(bag.transform.position.z > -14.5f);
         Assert.Equal(0, baza.kol_box_svoi);
 
@@ -170,9 +177,17 @@ public class ItemTests : Game
         Assert.True(taz.rigidbody.velocity.x > 1);
 
         Spawn(host, "bomb", player.transform.position + new Vector3(0, -0.6f, 2));
+        var armed = Spawn(client, "bomb", player.transform.position + new Vector3(0, -0.6f, 4)).GetComponent<dinamit>();
+        Peer.Step();
+        Peer.Current = client;
+        armed.StartCoroutine(armed.Detanate());
         host.Axis("Vertical", 1);
         Peer.Run(0.5f);
         Assert.Equal(3, gun.count_bomb);
+        Peer.Run(0.5f);
+        Assert.Equal(Copy<dinamit>(host, armed).gameObject, gun.clone_bomb);
+        Assert.Equal(Copy<shooting>(client, gun).transform, armed.transform.parent);
+        Assert.True(Vector3.Distance(armed.transform.position, Copy<FPSWalker>(client, player).transform.position) < 1);
     }
 
     /// <summary>The host's player lays a mine at a spot; the client's red player walks onto it.</summary>
@@ -327,24 +342,32 @@ public class ItemTests : Game
 
         client.Axis("Vertical", 1);
         Peer.Run(0.5f);
-        client.Axis("Vertical", 0);
         Assert.True(Vector3.Distance(turret.transform.position, red.transform.position) < 10);
         Peer.Run(0.3f);
         Assert.True(turret.fire);
         Assert.True(red.life < 120);
         Assert.Equal(red.life, All<FPSWalker>(host).Single(w => w.gameObject.layer == 9).life);
+        Peer.Run(1.7f);
+        Assert.False(red.gameObject.active);
+        Assert.True(Shown(host, "Bob  kills 0  deaths 1"));
+        Assert.True(Shown(client, "Bob  kills 0  deaths 1"));
     }
 
     // ---- the rules and error paths these rest on ----
 
     [Fact]
-    public void J12_rule_a_bag_picked_up_rides_on_the_carriers_gun_on_every_peer()
+    public void J12_rule_a_bag_picked_up_rides_on_the_carriers_gun_on_every_peer_and_drops_when_he_dies()
     {
         var host = Lobby("Ann", "Host Game");
         var client = Lobby("Bob", "Join Game");
         var (gun, bag) = PickUpBag(host);
         Assert.Equal(Copy<shooting>(client, gun).transform, Copy<flag>(client, bag).transform.parent);
         Assert.True(Copy<flag>(client, bag).tached);
+
+        Fire(host, Player(host).gameObject, Player(host).transform.position, 120);
+        Peer.Step();
+        Assert.Null(Copy<flag>(client, bag).transform.parent);
+        Assert.True(Copy<shooting>(client, gun)._gunmodel.renderer.enabled);
     }
 
     [Fact]
