@@ -129,6 +129,7 @@ public virtual void  _Start (){
 	this.critic_life = false;
 	this.gun_scr.critic_life = false;
 	this.onmina = false;
+	this.stop = false;
 	
 	//	каждому боту добавляем 2 мины
 	gun_scr.count_mins += 2;
@@ -315,6 +316,7 @@ public virtual void  GetDamage ( float damage ){
 			//	если у бота был флаг, то мы его выкидывем
 				if ((this.GetComponent(typeof (ColectFlag_bot)) as ColectFlag_bot).flag_on) {
 				this.gun_scr.Drop();
+				(this.GetComponent(typeof (ColectFlag_bot)) as ColectFlag_bot).flag_on = false;
 			}
 			// Overkill below -10 hides the model far away and spawns a gib body instead; a mine
 			// kill in -10..0 asks for a launched ragdoll.

@@ -13,7 +13,7 @@ public class mina : MonoBehaviour
 
 	public GameObject parent;
 
-	public virtual void Start()
+	public virtual void Awake()
 	{
 		Manager_prefab prefabManager = (Manager_prefab)GameObject.FindWithTag("Prefab_manager").GetComponent(typeof(Manager_prefab));
 		explosion = prefabManager.explosion_mina;

@@ -270,6 +270,13 @@ public class ItemTests : Game
         Assert.Null(bag.transform.parent);
         Assert.True(bag.collect_svoi);
         Assert.Equal(1, One<baza_svoi>(host).kol_box_svoi);
+
+        Assert.True(bot.stop);
+        Fire(host, null, bot.transform.position, bot.life);
+        Peer.Run(5.1f);
+        far = Vector3.Distance(bot.transform.position, bot.cel.transform.position);
+        Peer.Run(1);
+        Assert.True(Vector3.Distance(bot.transform.position, bot.cel.transform.position) < far - 3);
     }
 
     static void LayMine(Peer peer, Vector3 at)
@@ -288,12 +295,16 @@ public class ItemTests : Game
         for (int z = 0; z <= 10; z += 5) LayMine(host, new Vector3(-24, 1, z));
         Player(host).transform.position = new Vector3(25, 1, -18);
         var bag = All<flag>(host)[3];
-        var was = carrier.transform.position;
-        Peer.Step();
-        var now = carrier.transform.position;
-        bag.transform.position = now + (now - was).normalized * 1.3f - new Vector3(0, 0.7f, 0);
-        Peer.Run(0.2f);
-        Assert.Equal(carrier.gun.transform, bag.transform.parent);
+        void BagAhead()
+        {
+            var was = carrier.transform.position;
+            Peer.Step();
+            var now = carrier.transform.position;
+            bag.transform.position = now + (now - was).normalized * 1.3f - new Vector3(0, 0.7f, 0);
+            Peer.Run(0.2f);
+            Assert.Equal(carrier.gun.transform, bag.transform.parent);
+        }
+        BagAhead();
 
         var blood = One<Manager_prefab>(host).blood_splash;
         int drops = blood.emitted;
@@ -326,6 +337,8 @@ public class ItemTests : Game
         }
         Assert.True(carrier.ragdol_manager.GetComponent<Ragdoll>().taz.rigidbody.isKinematic);
         Assert.DoesNotContain(host.objects, o => o.name == "telo_kuski(Clone)");
+        carrier.transform.position = new Vector3(-10, 1, 8);
+        BagAhead();
     }
 
     [Fact]
@@ -403,6 +416,12 @@ public class ItemTests : Game
         Assert.Equal(80, red.life);
         Assert.True(red.transform.position.y > 1.5f);
         Assert.False(mine);
+
+        var green = Bot(host, "Bot_g2");
+        red.transform.position = green.transform.position + V(0.3f, 0, 0);
+        Fire(host, null, green.transform.position, 65);
+        Peer.Step();
+        Assert.Equal(60, red.life);
     }
 
     [Fact]
