@@ -418,7 +418,7 @@ public class ItemTests : Game
         Assert.False(mine);
 
         var green = Bot(host, "Bot_g2");
-        red.transform.position = green.transform.position + V(0.3f, 0, 0);
+        red.transform.position = green.transform.position + new Vector3(0.3f, 0, 0);
         Fire(host, null, green.transform.position, 65);
         Peer.Step();
         Assert.Equal(60, red.life);
