@@ -162,7 +162,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
                     scoreBoard_scr.LocalPlayerDied();
                     dead_count = checked((ushort)UnityEngine.PlayerPrefs.GetInt("Dead", 0));
                     UnityEngine.PlayerPrefs.SetInt("Dead", dead_count + 1);
-                    if (dead_count == 100)
+                    if (dead_count + 1 == 100)
                     {
                         UnityEngine.PlayerPrefs.SetInt("Undead", 1);
                         ((shooting)gun.GetComponent(typeof(shooting))).achiv = ((shooting)gun.GetComponent(typeof(shooting))).achiv + "UNDEAD is unlock! ";

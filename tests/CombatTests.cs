@@ -242,7 +242,7 @@ public class CombatTests : Game
     public void Rule_the_hundredth_death_unlocks_UNDEAD()
     {
         var host = Lobby("Ann", "Host Game");
-        host.prefs["Dead"] = 100;
+        host.prefs["Dead"] = 99;
         var ann = Player(host);
         Hit(host, ann, ann, 120);
         Peer.Step();
