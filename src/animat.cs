@@ -128,6 +128,7 @@ public virtual void  _Start (){
 	this.goNaG = Vector3.zero;
 	this.critic_life = false;
 	this.gun_scr.critic_life = false;
+	this.gun_scr.reload = false;
 	this.onmina = false;
 	this.stop = false;
 	
@@ -192,9 +193,8 @@ public virtual void  Search_path (){
 		direction = Vector3.zero;
 	}
 	foreach (Vector3 i in look) {
-		// The ray direction adds the current height to y, so rays tilt up or down unless the bot
-		// stands near y = 0.
-		if (Physics.Raycast(currentPosition, (i + new Vector3((float)0, currentPosition.y, (float)0)), out hit, this.radius_radar, (int)this.Radar_layer)) {
+		// The rays are level, whatever height the bot stands at.
+		if (Physics.Raycast(currentPosition, i, out hit, this.radius_radar, (int)this.Radar_layer)) {
 			Vector3 os = hit.point;
 			os.y = currentPosition.y;
 			hit.point = os;
@@ -406,6 +406,8 @@ public virtual void  LateUpdate (){
 	{
 		this._model.animation.Stop();
 		this._model.animation.Play("idle");
+		// No LookAt set the yaw this frame: this undoes the turn below, so a standing bot keeps its heading.
+		transform.eulerAngles = new Vector3((float)0, transform.eulerAngles.y+90, (float)0);
 	}
 	
 	//	тут никакая не анимация, тут устанавливаем угол поовората (можно одной строкой но нужно сохранить Y)

@@ -65,7 +65,8 @@ public class bot_shoot : MonoBehaviour {
 
 
 	/// <summary>
-	/// Setting reload ends the Fire loop at its next check; ammo refills after 2 seconds.
+	/// Setting reload ends the Fire loop at its next check; ammo refills after 2 seconds, and
+	/// clearing fire lets Animat start the next burst.
 	/// </summary>
 	public IEnumerator Reload()
 	{
@@ -74,6 +75,7 @@ public class bot_shoot : MonoBehaviour {
 		yield return new WaitForSeconds(2);
 		ammo = full_ammo;
 		reload = false;
+		fire = false;
 	}
 
 
@@ -113,6 +115,7 @@ public class bot_shoot : MonoBehaviour {
 			projectile.p_ismine = true;
 			
 			Projectile_manager_script.Add_projectile(projectile);
+			ammo -= 1;
 						
 			// Restores the aim so the random spread never builds up on the bot's transform.
 			gtransform.rotation = original_rotaion;

@@ -273,10 +273,33 @@ public class ItemTests : Game
 
         Assert.True(bot.stop);
         Fire(host, null, bot.transform.position, bot.life);
+        foreach (var enemy in All<Animat>(host).Where(b => b.gameObject.layer != bot.gameObject.layer)) enemy.gameObject.active = false;
         Peer.Run(5.1f);
         far = Vector3.Distance(bot.transform.position, bot.cel.transform.position);
         Peer.Run(1);
         Assert.True(Vector3.Distance(bot.transform.position, bot.cel.transform.position) < far - 3);
+    }
+
+    [Fact]
+    public void J16_rule_a_bot_reloads_its_empty_gun_and_fires_on()
+    {
+        var host = Lobby("Ann", "Start Game");
+        var player = Player(host);
+        var red = Bot(host, "Bot_v1");
+        var gun = red.gun.GetComponent<bot_shoot>();
+        red.transform.position = new Vector3(25, 1, 10);
+        gun.ammo = 3;
+        bool reloaded = false;
+        for (int i = 0; i < 150; i++)
+        {
+            player.transform.position = red.transform.position + new Vector3(0, 0, -4);
+            player.life = 120;
+            Peer.Step();
+            reloaded |= gun.reload;
+        }
+        Assert.True(reloaded);
+        Assert.False(gun.reload);
+        Assert.InRange(gun.ammo, 1, gun.full_ammo - 1);
     }
 
     static void LayMine(Peer peer, Vector3 at)
