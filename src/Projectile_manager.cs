@@ -129,7 +129,7 @@ public class Projectile_manager : MonoBehaviour
 	{
 		checked
 		{
-			// With no bullets the emitter keeps its last particles.
+			// With no bullets the emitter is emptied, so no particle flies on past its bullet.
 			if (projectiles_k.length > 0)
 			{
 				k_projectiles = (object)projectiles_k.ToBuiltin(typeof(Projectile)) as Projectile[];
@@ -143,6 +143,10 @@ public class Projectile_manager : MonoBehaviour
 					kinetic_part_array[i] = k_part;
 				}
 				kinetic_beam_emiter.particles = kinetic_part_array;
+			}
+			else
+			{
+				kinetic_beam_emiter.particles = new Particle[0];
 			}
 		}
 	}
@@ -204,7 +208,7 @@ public class Projectile_manager : MonoBehaviour
 							{
 								hit.rigidbody.AddForceAtPosition(temp_p.p_velocity.normalized * temp_p.p_energy, hit.point, ForceMode.Force);
 							}
-							if (hitgo.tag == "MainCamera" && !cameraDead)
+							if (hitgo.tag == "MainCamera" && !cameraDead && (UnityEngine.Object)temp_p.p_parent != (UnityEngine.Object)null)
 							{
 								StartCoroutine(KillCamera(temp_p.p_parent));
 							}

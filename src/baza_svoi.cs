@@ -53,6 +53,7 @@ public class baza_svoi : MonoBehaviour
 				if (toolbarInt == 0)
 				{
 					player_gun.Buy_gun(toolbarInt);
+					toolbarInt2 = toolbarInt;
 				}
 				if (toolbarInt == 1 && money >= 500)
 				{

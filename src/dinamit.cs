@@ -145,7 +145,7 @@ public class dinamit : MonoBehaviour
 							PlayerPrefs.SetInt("Bomb_kills", (PlayerPrefs.GetInt("Bomb_kills", 0) + 1));
 							if (PlayerPrefs.GetInt("Bomb_kills", 0) == 50)
 							{
-								PlayerPrefs.SetInt("bomberman", 1);
+								PlayerPrefs.SetInt("Bomberman", 1);
 								((shooting)((FPSWalker)parent.GetComponent(typeof(FPSWalker))).gun.GetComponent(typeof(shooting))).achiv = ((shooting)((FPSWalker)parent.GetComponent(typeof(FPSWalker))).gun.GetComponent(typeof(shooting))).achiv + "BOMBERMAN is unlock! ";
 							}
 						}
@@ -164,7 +164,7 @@ public class dinamit : MonoBehaviour
 				{
 					if (hit.gameObject.tag == "animat")
 					{
-						if (parent.layer != hit.gameObject.layer)
+						if (parent.layer != hit.gameObject.layer && ((Animat)hit.gameObject.GetComponent(typeof(Animat))).life <= damage_proc * damage)
 						{
 							((FPSWalker)parent.GetComponent(typeof(FPSWalker))).scoreBoard_scr.LocalPlayerHasKilled(false);
 							((FPSWalker)parent.GetComponent(typeof(FPSWalker))).baza.money += 100;

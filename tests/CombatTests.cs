@@ -129,6 +129,8 @@ public class CombatTests : Game
         Assert.True(Shown(host, "Ann  kills 0  deaths 0"));
 
         var camera = View(host);
+        Fire(host, null, camera.position, 20);
+        Peer.Step();
         Fire(host, ann.gameObject, camera.position, 20);
         Peer.Step();
         Assert.True(camera.rigidbody.velocity.x > 0);

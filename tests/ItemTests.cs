@@ -190,6 +190,23 @@ public class ItemTests : Game
         Assert.True(Vector3.Distance(armed.transform.position, Copy<FPSWalker>(client, player).transform.position) < 1);
     }
 
+    [Fact]
+    public void J14_rule_a_blast_pays_only_for_the_enemy_bots_it_kills()
+    {
+        var host = Lobby("Ann", "Start Game");
+        var (near, far) = (Bot(host, "Bot_v1"), Bot(host, "Bot_v2"));
+        var bomb = Spawn(host, "bomb", new Vector3(20, 0.2f, -10)).GetComponent<dinamit>();
+        bomb.parent = Player(host).gameObject;
+        Peer.Step();
+        near.transform.position = new Vector3(22, 1, -10);
+        far.transform.position = new Vector3(20, 1, -15);
+        bomb.StartCoroutine(bomb.Damage());
+        Assert.False(near.gameObject.active);
+        Assert.Equal(100 - 2 * 38, far.life);
+        Assert.Equal(100, One<baza_svoi>(host).money);
+        Assert.Equal(1, host.prefs["Bomb_kills"]);
+    }
+
     /// <summary>The host's player lays a mine at a spot; the client's red player walks onto it.</summary>
     static GameObject MineUnderfoot(Peer host, Peer client, Vector3 at)
     {
