@@ -406,7 +406,8 @@ public virtual void  LateUpdate (){
 	{
 		this._model.animation.Stop();
 		this._model.animation.Play("idle");
-		// No LookAt set the yaw this frame: this undoes the turn below, so a standing bot keeps its heading.
+		// No LookAt set the yaw this frame: this undoes the turn below, so a standing bot keeps its
+		// heading.
 		transform.eulerAngles = new Vector3((float)0, transform.eulerAngles.y+90, (float)0);
 	}
 	
