@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Boo.Lang.Runtime;
 
 [Serializable]
 public class ColectFlag : MonoBehaviour
@@ -45,7 +44,7 @@ public class ColectFlag : MonoBehaviour
 
     public virtual void OnControllerColliderHit(ControllerColliderHit hit)
     {
-        if (!RuntimeServices.EqualityOperator(hit, null) && hit.gameObject.tag == "medickit")
+        if (hit != null && hit.gameObject.tag == "medickit")
         {
             Network.Destroy(hit.gameObject);
             Network.RemoveRPCs(((NetworkView)hit.gameObject.GetComponent(typeof(NetworkView))).viewID);
@@ -53,7 +52,7 @@ public class ColectFlag : MonoBehaviour
             this.networkView.RPC("GetLife", RPCMode.All, 50f);
         }
         // A carried flag blocks picking up flags and bombs, but not medkits.
-        if (!this.flag_on && !RuntimeServices.EqualityOperator(hit, null))
+        if (!this.flag_on && hit != null)
         {
             if (hit.gameObject.tag == "flag")
             {

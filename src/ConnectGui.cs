@@ -1,6 +1,4 @@
 using System;
-using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 [Serializable]
@@ -26,7 +24,7 @@ public class ConnectGui : MonoBehaviour {
 			//Master Server specific
 			if (Network.isServer){
 	    		Debug.Log("!Server registered the game at the masterserver.");
-	    	MasterServer.RegisterHost(gameName, RuntimeServices.op_Addition(PlayerPrefs.GetString("playerName"), "'s game"));
+	    	MasterServer.RegisterHost(gameName, PlayerPrefs.GetString("playerName") + "'s game");
 			}
 		}
 	}

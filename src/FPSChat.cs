@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using Boo.Lang;
-using Boo.Lang.Runtime;
 using UnityScript.Lang;
 using UnityEngine;
 
@@ -53,7 +51,7 @@ public class FPSChat : MonoBehaviour {
 				GUI.Label(new Rect(10, y, width - 20, 20), entry.text);
 			}
 			else {
-				GUI.Label(new Rect(10, y, width - 20, 20), RuntimeServices.op_Addition(entry.name, ": " + entry.text));
+				GUI.Label(new Rect(10, y, width - 20, 20), entry.name + ": " + entry.text);
 			}
 			y += 20;
 		}
@@ -78,7 +76,7 @@ public class FPSChat : MonoBehaviour {
 		playerName = PlayerPrefs.GetString("playerName", string.Empty);
 		if (string.IsNullOrEmpty(playerName) || playerName == string.Empty){
 			// Integer Range excludes 999, so the suffix is 1 to 998.
-			playerName = RuntimeServices.op_Addition("RandomName", UnityEngine.Random.Range(1, 999));
+			playerName = "RandomName" + UnityEngine.Random.Range(1, 999);
 		}
 		showChat = true;
 		inputField = string.Empty;
@@ -118,7 +116,7 @@ public class FPSChat : MonoBehaviour {
 	public void addGameChatMessage(string str)
 	{
 		ApplyGlobalChatText(string.Empty, str);
-		if (Extensions.get_length(Network.connections) > 0){
+		if (Network.connections.Length > 0){
 			// Applied locally above, so only the others need it, and only while connected.
 			networkView.RPC("ApplyGlobalChatText", RPCMode.Others, new object[] {string.Empty, str});
 		}

@@ -133,7 +133,7 @@ public class Projectile_manager : MonoBehaviour
 			if (projectiles_k.length > 0)
 			{
 				k_projectiles = (object)projectiles_k.ToBuiltin(typeof(Projectile)) as Projectile[];
-				k_pl = Extensions.get_length((System.Array)k_projectiles);
+				k_pl = k_projectiles.Length;
 				kinetic_part_array = new Particle[k_pl];
 				for (i = 0; i < k_pl; i++)
 				{
@@ -184,7 +184,7 @@ public class Projectile_manager : MonoBehaviour
 		{
 			life_projectiles = new Array();
 			k_projectiles = (object)projectiles_k.ToBuiltin(typeof(Projectile)) as Projectile[];
-			k_l = Extensions.get_length((System.Array)k_projectiles);
+			k_l = k_projectiles.Length;
 			for (i = 0; i < k_l; i = checked(i + 1))
 			{
 				p = k_projectiles[i];

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 /// <summary>
@@ -72,44 +71,25 @@ public class Ragdoll : MonoBehaviour
     /// </summary>
     public virtual void Init()
     {
-        taz = GameObject.Find(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(_parent.name, "/"),
-                    _model.name), "/Bip01/Bip01 taz"));
-        spina = GameObject.Find(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(_parent.name, "/"),
-                    _model.name), "/Bip01/Bip01 taz/Bip01 spina"));
-        head = GameObject.Find(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(_parent.name, "/"),
-                    _model.name), "/Bip01/Bip01 taz/Bip01 spina/Bip01 spinaup/Bip01 neck/Bip01 head"));
+        taz = GameObject.Find(_parent.name + "/" + _model.name + "/Bip01/Bip01 taz");
+        spina = GameObject.Find(_parent.name + "/" + _model.name + "/Bip01/Bip01 taz/Bip01 spina");
+        head = GameObject.Find(_parent.name + "/" + _model.name + "/Bip01/Bip01 taz/Bip01 spina/Bip01 spinaup/Bip01 neck/Bip01 head");
         uparmR =
-            GameObject.Find(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(_parent.name, "/"),
-                            _model.name),
-                        "/Bip01/Bip01 taz/Bip01 spina/Bip01 spinaup/Bip01 neck/Bip01 R kluch/Bip01 R UpperArm"));
+            GameObject.Find(_parent.name + "/" + _model.name + "/Bip01/Bip01 taz/Bip01 spina/Bip01 spinaup/Bip01 neck/Bip01 R kluch/Bip01 R UpperArm");
         lowarmR =
-            GameObject.Find(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(_parent.name, "/"),
-                            _model.name),
-                        "/Bip01/Bip01 taz/Bip01 spina/Bip01 spinaup/Bip01 neck/Bip01 R kluch/Bip01 R UpperArm/Bip01 R lowarm"));
+            GameObject.Find(_parent.name + "/" + _model.name + "/Bip01/Bip01 taz/Bip01 spina/Bip01 spinaup/Bip01 neck/Bip01 R kluch/Bip01 R UpperArm/Bip01 R lowarm");
         uparmL =
-            GameObject.Find(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(_parent.name, "/"),
-                            _model.name),
-                        "/Bip01/Bip01 taz/Bip01 spina/Bip01 spinaup/Bip01 neck/Bip01 L kluch/Bip01 L UpperArm"));
+            GameObject.Find(_parent.name + "/" + _model.name + "/Bip01/Bip01 taz/Bip01 spina/Bip01 spinaup/Bip01 neck/Bip01 L kluch/Bip01 L UpperArm");
         lowarmL =
-            GameObject.Find(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(_parent.name, "/"),
-                            _model.name),
-                        "/Bip01/Bip01 taz/Bip01 spina/Bip01 spinaup/Bip01 neck/Bip01 L kluch/Bip01 L UpperArm/Bip01 L lowarm"));
+            GameObject.Find(_parent.name + "/" + _model.name + "/Bip01/Bip01 taz/Bip01 spina/Bip01 spinaup/Bip01 neck/Bip01 L kluch/Bip01 L UpperArm/Bip01 L lowarm");
         uplegR =
-            GameObject.Find(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(_parent.name, "/"),
-                            _model.name),
-                        "/Bip01/Bip01 taz/Bip01 spina/Bip01 R Thigh"));
+            GameObject.Find(_parent.name + "/" + _model.name + "/Bip01/Bip01 taz/Bip01 spina/Bip01 R Thigh");
         lowlegR =
-            GameObject.Find(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(_parent.name, "/"),
-                            _model.name),
-                        "/Bip01/Bip01 taz/Bip01 spina/Bip01 R Thigh/Bip01 R icra"));
+            GameObject.Find(_parent.name + "/" + _model.name + "/Bip01/Bip01 taz/Bip01 spina/Bip01 R Thigh/Bip01 R icra");
         uplegL =
-            GameObject.Find(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(_parent.name, "/"),
-                            _model.name),
-                        "/Bip01/Bip01 taz/Bip01 spina/Bip01 L Thigh"));
+            GameObject.Find(_parent.name + "/" + _model.name + "/Bip01/Bip01 taz/Bip01 spina/Bip01 L Thigh");
         lowlegL =
-            GameObject.Find(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(_parent.name, "/"),
-                            _model.name),
-                        "/Bip01/Bip01 taz/Bip01 spina/Bip01 L Thigh/Bip01 L icra"));
+            GameObject.Find(_parent.name + "/" + _model.name + "/Bip01/Bip01 taz/Bip01 spina/Bip01 L Thigh/Bip01 L icra");
         // Keeps each bone collider from colliding with the parent's collider, so the limbs don't
         // push against the body that carries them.
         Transform parent = transform.parent;

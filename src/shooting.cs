@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 /// <summary>
@@ -265,8 +264,7 @@ public class shooting : MonoBehaviour
         if (this.ismine)
         {
             GUI.Label(new Rect(650, 570, 100, 30), this.HUDAmmo);
-            GUI.Label(new Rect(678, 575, 90, 20),
-                RuntimeServices.op_Addition(RuntimeServices.op_Addition(this.ammo, "/"), this.full_ammo));
+            GUI.Label(new Rect(678, 575, 90, 20), this.ammo + "/" + this.full_ammo);
             GUI.Label(new Rect(1, 1, 800, 50), this.achiv);
         }
     }
