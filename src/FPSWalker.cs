@@ -183,12 +183,12 @@ public class FPSWalker : UnityEngine.MonoBehaviour
                 {
                     onmin = true;
                 }
-                ((Ragdoll)ragdol_manager.GetComponent(typeof(Ragdoll))).StartCoroutine_Auto(((Ragdoll)ragdol_manager.GetComponent(typeof(Ragdoll))).PlayerIsDead(this, gameObject, gun, onmin));
+                ((Ragdoll)ragdol_manager.GetComponent(typeof(Ragdoll))).StartCoroutine(((Ragdoll)ragdol_manager.GetComponent(typeof(Ragdoll))).PlayerIsDead(this, gameObject, gun, onmin));
             }
             else if (!critic_life)
             {
                 critic_life = true;
-                StartCoroutine_Auto(Blooding());
+                StartCoroutine(Blooding());
             }
         }
     }
@@ -406,7 +406,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
         if (this.networkView.isMine)
         {
             baza = ((baza_svoi)manager.baza.GetComponent(typeof(baza_svoi)));
-            baza.StartCoroutine_Auto(baza.Give_Money(svoi));
+            baza.StartCoroutine(baza.Give_Money(svoi));
         }
         respewn_0 = manager.respawn_svoi;
         respewn_1 = manager.respawn_vragi;

@@ -211,7 +211,7 @@ public class shooting : MonoBehaviour
         ((flag)this.flag_go.GetComponent(typeof(flag))).tached = false;
         this.flag_on = false;
         ((ColectFlag)this.father.GetComponent(typeof(ColectFlag))).flag_on = false;
-        ((flag)this.flag_go.GetComponent(typeof(flag))).StartCoroutine_Auto(((flag)
+        ((flag)this.flag_go.GetComponent(typeof(flag))).StartCoroutine(((flag)
                 this.flag_go.GetComponent(typeof(flag))).Wait_flag());
         this.flag_go.networkView.RPC("PutBag", RPCMode.All, new object[]
                         {
@@ -236,7 +236,7 @@ public class shooting : MonoBehaviour
             this.count_bomb--;
             this.clone_bomb.tag = "Untagged";
             this.clone_bomb.rigidbody.AddForce(this.transform.TransformDirection(Vector3.forward * 500));
-            ((dinamit)this.clone_bomb.GetComponent(typeof(dinamit))).StartCoroutine_Auto(((dinamit)
+            ((dinamit)this.clone_bomb.GetComponent(typeof(dinamit))).StartCoroutine(((dinamit)
                     this.clone_bomb.GetComponent(typeof(dinamit))).Wait_bomb());
             ((dinamit)this.clone_bomb.GetComponent(typeof(dinamit))).parent = this.father;
             this.clone_bomb.layer = 15;
@@ -319,7 +319,7 @@ public class shooting : MonoBehaviour
             if (Input.GetButtonUp("Chat"))
                 this.a_shoot.Stop();
             if (Input.GetButtonUp("Reload"))
-                this.StartCoroutine_Auto(this.Reload());
+                this.StartCoroutine(this.Reload());
             // Weapon switching is disabled while the flag is carried.
             if (!this.flag_on)
             {
@@ -414,7 +414,7 @@ public class shooting : MonoBehaviour
                                 // Detonation starts only once, while on_ready is still false.
                                 if (!((dinamit)this.clone_bomb.GetComponent(typeof(dinamit))).on_ready)
                                 {
-                                    ((dinamit)this.clone_bomb.GetComponent(typeof(dinamit))).StartCoroutine_Auto(((
+                                    ((dinamit)this.clone_bomb.GetComponent(typeof(dinamit))).StartCoroutine(((
                                                 dinamit)this.clone_bomb.GetComponent(typeof(dinamit))).Detanate());
                                     this.nextshoot = Time.time + this.fr;
                                 }
@@ -435,7 +435,7 @@ public class shooting : MonoBehaviour
                                 // Ammo reaching 0 starts reload automatically. Ammo is not checked
                                 // before a shot, so it depends on reload blocking further fire.
                                 if (this.ammo <= 0)
-                                    this.StartCoroutine_Auto(this.Reload());
+                                    this.StartCoroutine(this.Reload());
                             }
                         }
                     }

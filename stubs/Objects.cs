@@ -245,8 +245,6 @@ namespace UnityEngine
         internal bool started;
         readonly List<Coroutine> routines = new List<Coroutine>();
 
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (!gameObject.active)
