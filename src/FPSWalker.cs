@@ -52,7 +52,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
 
     private UnityEngine.Vector3 velocity;
 
-    public UnityEngine.LayerMask mouse_layer = ((UnityEngine.LayerMask)(65792));
+    public UnityEngine.LayerMask mouse_layer = 65792;
 
     public UnityEngine.AudioClip a_footstep1;
 
@@ -103,11 +103,10 @@ public class FPSWalker : UnityEngine.MonoBehaviour
 
     public virtual void Start()
     {
-        Manager_prefab manager = null;
-        manager = ((Manager_prefab)UnityEngine.GameObject.FindWithTag("Prefab_manager").GetComponent(typeof(Manager_prefab)));
+        Manager_prefab manager = (Manager_prefab)UnityEngine.GameObject.FindWithTag("Prefab_manager").GetComponent(typeof(Manager_prefab));
         blood_splash = manager.blood_splash;
-        baza = ((baza_svoi)manager.baza.GetComponent(typeof(baza_svoi)));
-        scoreBoard_scr = ((scoreBoard)manager.network_manager.GetComponent(typeof(scoreBoard)));
+        baza = (baza_svoi)manager.baza.GetComponent(typeof(baza_svoi));
+        scoreBoard_scr = (scoreBoard)manager.network_manager.GetComponent(typeof(scoreBoard));
         this.gameObject.name = this.gameObject.name + this.networkView.viewID;
         hand = UnityEngine.GameObject.Find(this.gameObject.name + "/" + _model.name + "/Bip01/Bip01 taz/Bip01 spina/Bip01 spinaup/Bip01 neck/Bip01 R kluch/Bip01 R UpperArm/Bip01 R lowarm/Bip01 R arm").transform;
         gun.transform.position = hand.position;
@@ -119,7 +118,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
         {
             _camera = UnityEngine.Camera.main;
             _cameratransform = _camera.transform;
-            baza.player_gun = ((shooting)gun.GetComponent(typeof(shooting)));
+            baza.player_gun = (shooting)gun.GetComponent(typeof(shooting));
             baza.player = this;
         }
         this._Start();
@@ -127,8 +126,8 @@ public class FPSWalker : UnityEngine.MonoBehaviour
 
     public virtual void Creat_body()
     {
-        UnityEngine.GameObject ob = (UnityEngine.GameObject)UnityEngine.GameObject.Instantiate(telo_kuski, _transform.position, _transform.rotation);
-        UnityEngine.Object.Destroy(ob, 5);
+        UnityEngine.GameObject body = (UnityEngine.GameObject)UnityEngine.GameObject.Instantiate(telo_kuski, _transform.position, _transform.rotation);
+        UnityEngine.Object.Destroy(body, 5);
     }
 
     public virtual System.Collections.IEnumerator Blooding()
@@ -155,7 +154,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
             {
                 if (_networkView.isMine)
                 {
-                    if (((ColectFlag)(object)GetComponent(typeof(ColectFlag))).flag_on)
+                    if (((ColectFlag)GetComponent(typeof(ColectFlag))).flag_on)
                     {
                         ((shooting)gun.GetComponent(typeof(shooting))).Drop_flag();
                     }
@@ -165,7 +164,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
                     if (dead_count + 1 == 100)
                     {
                         UnityEngine.PlayerPrefs.SetInt("Undead", 1);
-                        ((shooting)gun.GetComponent(typeof(shooting))).achiv = ((shooting)gun.GetComponent(typeof(shooting))).achiv + "UNDEAD is unlock! ";
+                        ((shooting)gun.GetComponent(typeof(shooting))).achiv += "UNDEAD is unlock! ";
                     }
                 }
                 _model.animation.Stop();
@@ -207,7 +206,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
         if (!vid)
         {
             vid = true;
-            if (((int)gameObject.layer) == 10)
+            if (gameObject.layer == 10)
             {
                 tmp = new UnityEngine.Vector3(90, 0, 0);
                 qtmp = _cameratransform.rotation;
@@ -227,7 +226,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
         else
         {
             vid = false;
-            if (((int)gameObject.layer) == 10)
+            if (gameObject.layer == 10)
             {
                 tmp = new UnityEngine.Vector3(60, 0, 0);
                 qtmp = _cameratransform.rotation;
@@ -297,7 +296,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
             ray = _camera.ScreenPointToRay(UnityEngine.Input.mousePosition);
             if (UnityEngine.Physics.Raycast(ray, out hit, 50.0f, (int)mouse_layer))
             {
-                hit.point = ((UnityEngine.Vector3)(new UnityEngine.Vector3(hit.point.x, hit.point.y + 0.9f, hit.point.z)));
+                hit.point = new UnityEngine.Vector3(hit.point.x, hit.point.y + 0.9f, hit.point.z);
                 rot = _transform.eulerAngles;
                 if (moved)
                 {
@@ -399,58 +398,53 @@ public class FPSWalker : UnityEngine.MonoBehaviour
     [UnityEngine.RPC]
     public virtual void Set_layer(bool svoi, string name)
     {
-        UnityEngine.Transform respewn_0 = null;
-        UnityEngine.Transform respewn_1 = null;
-        Manager_prefab manager = null;
-        manager = ((Manager_prefab)UnityEngine.GameObject.FindWithTag("Prefab_manager").GetComponent(typeof(Manager_prefab)));
+        Manager_prefab manager = (Manager_prefab)UnityEngine.GameObject.FindWithTag("Prefab_manager").GetComponent(typeof(Manager_prefab));
         if (this.networkView.isMine)
         {
-            baza = ((baza_svoi)manager.baza.GetComponent(typeof(baza_svoi)));
+            baza = (baza_svoi)manager.baza.GetComponent(typeof(baza_svoi));
             baza.StartCoroutine(baza.Give_Money(svoi));
         }
-        respewn_0 = manager.respawn_svoi;
-        respewn_1 = manager.respawn_vragi;
         if (svoi)
         {
             gameObject.layer = 10;
             sign = 1;
-            respawn = respewn_0;
+            respawn = manager.respawn_svoi;
         }
         else
         {
             gameObject.layer = 9;
             sign = -1;
             cam_shift = cam_shift * -1;
-            respawn = respewn_1;
+            respawn = manager.respawn_vragi;
         }
-        UnityEngine.GameObject Q_text = null;
+        UnityEngine.GameObject name_text;
         UnityEngine.Vector3 tmp;
         UnityEngine.Quaternion qtmp;
         if (svoi)
         {
-            Q_text = (UnityEngine.GameObject)UnityEngine.GameObject.Instantiate(name_green_text, this.transform.position, this.transform.rotation);
-            ((UnityEngine.TextMesh)Q_text.GetComponent(typeof(UnityEngine.TextMesh))).text = name;
+            name_text = (UnityEngine.GameObject)UnityEngine.GameObject.Instantiate(name_green_text, this.transform.position, this.transform.rotation);
+            ((UnityEngine.TextMesh)name_text.GetComponent(typeof(UnityEngine.TextMesh))).text = name;
             tmp = new UnityEngine.Vector3(90, 0, 0);
-            qtmp = Q_text.transform.rotation;
+            qtmp = name_text.transform.rotation;
             qtmp.eulerAngles = tmp;
-            Q_text.transform.rotation = qtmp;
+            name_text.transform.rotation = qtmp;
         }
         else
         {
-            Q_text = (UnityEngine.GameObject)UnityEngine.GameObject.Instantiate(name_red_text, this.transform.position, this.transform.rotation);
-            ((UnityEngine.TextMesh)Q_text.GetComponent(typeof(UnityEngine.TextMesh))).text = name;
+            name_text = (UnityEngine.GameObject)UnityEngine.GameObject.Instantiate(name_red_text, this.transform.position, this.transform.rotation);
+            ((UnityEngine.TextMesh)name_text.GetComponent(typeof(UnityEngine.TextMesh))).text = name;
             tmp = new UnityEngine.Vector3(90, 180, 0);
-            qtmp = Q_text.transform.rotation;
+            qtmp = name_text.transform.rotation;
             qtmp.eulerAngles = tmp;
-            Q_text.transform.rotation = qtmp;
+            name_text.transform.rotation = qtmp;
         }
-        ((NameText)Q_text.GetComponent(typeof(NameText)))._target_tran = this.gameObject.transform;
+        ((NameText)name_text.GetComponent(typeof(NameText)))._target_tran = this.gameObject.transform;
     }
 
     public virtual void Main()
     {
         critic_life = false;
-        controller = ((UnityEngine.CharacterController)GetComponent(typeof(UnityEngine.CharacterController)));
+        controller = (UnityEngine.CharacterController)GetComponent(typeof(UnityEngine.CharacterController));
         _networkView = this.networkView;
         h = 14;
         vid = true;

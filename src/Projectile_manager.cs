@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityScript.Lang;
 using Array = UnityScript.Lang.Array;
 
 /// <summary>
@@ -36,8 +35,6 @@ public class Projectile_manager : MonoBehaviour
 
 	private Vector3 Npos;
 
-	private Projectile p;
-
 	public LayerMask Lmask;
 
 	private RaycastHit hit;
@@ -46,7 +43,7 @@ public class Projectile_manager : MonoBehaviour
 
 	private ParticleEmitter emiter;
 
-	private ParticleEmitter[] emiter22;
+	private ParticleEmitter[] sparks_emiters;
 
 	private Transform sparkstransform;
 
@@ -84,23 +81,17 @@ public class Projectile_manager : MonoBehaviour
 
 	public virtual void Start()
 	{
-		Array array = (Array)sparks.GetComponentsInChildren(typeof(ParticleEmitter));
-		emiter22 = (object)array.ToBuiltin(typeof(ParticleEmitter)) as ParticleEmitter[];
+		sparks_emiters = sparks.GetComponentsInChildren<ParticleEmitter>();
 	}
 
 	public virtual void s_emit(Vector3 h_point, Vector3 vv, Vector3 nor)
 	{
-		checked
+		sparkstransform.position = h_point;
+		reflect_vec = Vector3.Reflect(vv, nor);
+		sparkstransform.rotation = Quaternion.LookRotation(reflect_vec);
+		foreach (ParticleEmitter sparks_emiter in sparks_emiters)
 		{
-			sparkstransform.position = h_point;
-			reflect_vec = Vector3.Reflect(vv, nor);
-			sparkstransform.rotation = Quaternion.LookRotation(reflect_vec);
-			int num = 0;
-			ParticleEmitter[] array = emiter22;
-			for (int length = array.Length; num < length; num++)
-			{
-				array[num].Emit();
-			}
+			sparks_emiter.Emit();
 		}
 	}
 
@@ -117,8 +108,7 @@ public class Projectile_manager : MonoBehaviour
 	/// </summary>
 	public virtual void Add_projectile(Projectile proj)
 	{
-		Projectile projectile = new Projectile(proj.p_position, proj.p_velocity, proj.p_life, proj.p_s_life, proj.p_energy, proj.p_parent, proj.p_ismine);
-		projectiles_k.Add(projectile);
+		projectiles_k.Add(new Projectile(proj.p_position, proj.p_velocity, proj.p_life, proj.p_s_life, proj.p_energy, proj.p_parent, proj.p_ismine));
 	}
 
 	/// <summary>
@@ -127,27 +117,24 @@ public class Projectile_manager : MonoBehaviour
 	/// </summary>
 	public virtual void Update()
 	{
-		checked
+		// With no bullets the emitter is emptied, so no particle flies on past its bullet.
+		if (projectiles_k.length > 0)
 		{
-			// With no bullets the emitter is emptied, so no particle flies on past its bullet.
-			if (projectiles_k.length > 0)
+			k_projectiles = (Projectile[])projectiles_k.ToBuiltin(typeof(Projectile));
+			k_pl = k_projectiles.Length;
+			kinetic_part_array = new Particle[k_pl];
+			for (i = 0; i < k_pl; i++)
 			{
-				k_projectiles = (object)projectiles_k.ToBuiltin(typeof(Projectile)) as Projectile[];
-				k_pl = k_projectiles.Length;
-				kinetic_part_array = new Particle[k_pl];
-				for (i = 0; i < k_pl; i++)
-				{
-					k_part.position = k_projectiles[i].p_position;
-					k_part.velocity = k_projectiles[i].p_velocity;
-					k_part.energy = k_projectiles[i].p_life;
-					kinetic_part_array[i] = k_part;
-				}
-				kinetic_beam_emiter.particles = kinetic_part_array;
+				k_part.position = k_projectiles[i].p_position;
+				k_part.velocity = k_projectiles[i].p_velocity;
+				k_part.energy = k_projectiles[i].p_life;
+				kinetic_part_array[i] = k_part;
 			}
-			else
-			{
-				kinetic_beam_emiter.particles = new Particle[0];
-			}
+			kinetic_beam_emiter.particles = kinetic_part_array;
+		}
+		else
+		{
+			kinetic_beam_emiter.particles = new Particle[0];
 		}
 	}
 
@@ -160,13 +147,13 @@ public class Projectile_manager : MonoBehaviour
 		cameraDead = true;
 		((FPSWalker)par.GetComponent(typeof(FPSWalker))).cameraDead = true;
 		Camera.main.rigidbody.isKinematic = false;
-		yield return new WaitForSeconds((float)4);
+		yield return new WaitForSeconds(4);
 		Camera.main.rigidbody.isKinematic = true;
 		cameraDead = false;
 		((FPSWalker)par.GetComponent(typeof(FPSWalker))).cameraDead = false;
 		((FPSWalker)par.GetComponent(typeof(FPSWalker))).Switch_Vid();
 		PlayerPrefs.SetInt("Kill_Mihalkov", 1);
-		((shooting)((FPSWalker)par.GetComponent(typeof(FPSWalker))).gun.GetComponent(typeof(shooting))).achiv = ((shooting)((FPSWalker)par.GetComponent(typeof(FPSWalker))).gun.GetComponent(typeof(shooting))).achiv + "KILL_MIHALKOV is unlock! ";
+		((shooting)((FPSWalker)par.GetComponent(typeof(FPSWalker))).gun.GetComponent(typeof(shooting))).achiv += "KILL_MIHALKOV is unlock! ";
 	}
 
 	/// <summary>
@@ -175,20 +162,18 @@ public class Projectile_manager : MonoBehaviour
 	/// </summary>
 	public virtual bool k_PROJECTILESSTEP()
 	{
-		int result;
 		if (projectiles_k.length == 0)
 		{
-			result = 0;
+			return false;
 		}
 		else
 		{
 			life_projectiles = new Array();
-			k_projectiles = (object)projectiles_k.ToBuiltin(typeof(Projectile)) as Projectile[];
+			k_projectiles = (Projectile[])projectiles_k.ToBuiltin(typeof(Projectile));
 			k_l = k_projectiles.Length;
-			for (i = 0; i < k_l; i = checked(i + 1))
+			for (i = 0; i < k_l; i++)
 			{
-				p = k_projectiles[i];
-				temp_p = p;
+				temp_p = k_projectiles[i];
 				temp_p.p_life -= Time.deltaTime;
 				if (!(temp_p.p_life <= 0f))
 				{
@@ -204,11 +189,11 @@ public class Projectile_manager : MonoBehaviour
 						// clients show sparks without applying the effect twice.
 						if (temp_p.p_ismine)
 						{
-							if ((UnityEngine.Object)hit.rigidbody != (UnityEngine.Object)null)
+							if (hit.rigidbody != null)
 							{
 								hit.rigidbody.AddForceAtPosition(temp_p.p_velocity.normalized * temp_p.p_energy, hit.point, ForceMode.Force);
 							}
-							if (hitgo.tag == "MainCamera" && !cameraDead && (UnityEngine.Object)temp_p.p_parent != (UnityEngine.Object)null)
+							if (hitgo.tag == "MainCamera" && !cameraDead && temp_p.p_parent != null)
 							{
 								StartCoroutine(KillCamera(temp_p.p_parent));
 							}
@@ -219,35 +204,35 @@ public class Projectile_manager : MonoBehaviour
 						{
 							if (temp_p.p_ismine && hitgo.tag == "Player")
 							{
-								float num = ((FPSWalker)hitgo.GetComponent(typeof(FPSWalker))).life;
+								float hit_life = ((FPSWalker)hitgo.GetComponent(typeof(FPSWalker))).life;
 								// A kill is a hit whose energy is at least the target's life; a
 								// life of 20 with 20 damage counts as one.
-								if (!(num > temp_p.p_energy) && (UnityEngine.Object)temp_p.p_parent != (UnityEngine.Object)null)
+								if (!(hit_life > temp_p.p_energy) && temp_p.p_parent != null)
 								{
 									// An enemy kill adds 100 to the base; killing a teammate
 									// removes 100, and hitting yourself changes nothing.
 									if (temp_p.p_parent.layer != hitgo.layer)
 									{
 										((FPSWalker)temp_p.p_parent.GetComponent(typeof(FPSWalker))).scoreBoard_scr.LocalPlayerHasKilled(false);
-										baza_scr.money = checked(baza_scr.money + 100);
-										PlayerPrefs.SetInt("Shoot_kills", checked(PlayerPrefs.GetInt("Shoot_kills", 0) + 1));
+										baza_scr.money += 100;
+										PlayerPrefs.SetInt("Shoot_kills", PlayerPrefs.GetInt("Shoot_kills", 0) + 1);
 									}
-									else if ((UnityEngine.Object)temp_p.p_parent != (UnityEngine.Object)hitgo)
+									else if (temp_p.p_parent != hitgo)
 									{
 										((FPSWalker)temp_p.p_parent.GetComponent(typeof(FPSWalker))).scoreBoard_scr.LocalPlayerHasKilled(true);
-										baza_scr.money = checked(baza_scr.money - 100);
+										baza_scr.money -= 100;
 									}
 								}
 								// Sends the new life, not the damage, to every client.
-								hitgo.networkView.RPC("GetDamage", RPCMode.All, num - temp_p.p_energy);
+								hitgo.networkView.RPC("GetDamage", RPCMode.All, hit_life - temp_p.p_energy);
 							}
 							else if (temp_p.p_ismine && hitgo.tag == "animat")
 							{
-								if ((bool)(UnityEngine.Object)temp_p.p_parent && temp_p.p_parent.layer != hitgo.layer && !(((Animat)hitgo.GetComponent(typeof(Animat))).life > temp_p.p_energy))
+								if (temp_p.p_parent && temp_p.p_parent.layer != hitgo.layer && !(((Animat)hitgo.GetComponent(typeof(Animat))).life > temp_p.p_energy))
 								{
 									((FPSWalker)temp_p.p_parent.GetComponent(typeof(FPSWalker))).scoreBoard_scr.LocalPlayerHasKilled(false);
-									baza_scr.money = checked(baza_scr.money + 100);
-									PlayerPrefs.SetInt("Shoot_kills", checked(PlayerPrefs.GetInt("Shoot_kills", 0) + 1));
+									baza_scr.money += 100;
+									PlayerPrefs.SetInt("Shoot_kills", PlayerPrefs.GetInt("Shoot_kills", 0) + 1);
 								}
 								((Animat)hitgo.GetComponent(typeof(Animat))).GetDamage(temp_p.p_energy);
 							}
@@ -261,9 +246,8 @@ public class Projectile_manager : MonoBehaviour
 					}
 				}
 			}
-			result = 1;
+			return true;
 		}
-		return result != 0;
 	}
 
 	/// <summary>
@@ -288,11 +272,8 @@ public class Projectile_manager : MonoBehaviour
 		emiter_blood = sparks_blood.particleEmitter;
 		sparkstransform_blood = sparks_blood.transform;
 		kinetic_beam_emiter = kinetic_beam_ps.particleEmitter;
-		checked
-		{
-			k_part.size = 0.333f;
-			k_part.energy = 1f;
-			k_part.startEnergy = 1f;
-		}
+		k_part.size = 0.333f;
+		k_part.energy = 1f;
+		k_part.startEnergy = 1f;
 	}
 }

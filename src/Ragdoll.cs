@@ -122,12 +122,10 @@ public class Ragdoll : MonoBehaviour
     public virtual void Ragdoll_AddForce()
     {
         Collider[] cols = Physics.OverlapSphere(taz.transform.position, 1, 1 << 18);
-        Collider ua = default(Collider);
-        foreach (var ua_i in cols)
+        foreach (Collider col in cols)
         {
-            ua = ua_i;
-            if (ua && ua.rigidbody)
-                ua.rigidbody.AddExplosionForce(1520, taz.transform.position, 17.0f, 2.0f);
+            if (col && col.rigidbody)
+                col.rigidbody.AddExplosionForce(1520, taz.transform.position, 17.0f, 2.0f);
         }
     }
 

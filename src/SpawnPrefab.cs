@@ -60,10 +60,10 @@ public class SpawnPrefab : MonoBehaviour
             this.clone_anim.baza_vragi = this.prefab_manager.baza_svoi;
             this.clonetext = (GameObject)GameObject.Instantiate(this.name_red_text, this.clone.transform.position, this.name_red_text.transform.rotation);
             this.clonetext.GetComponent<TextMesh>().text = this.clone.name;
-            Vector3 g = new Vector3(90, 0, 0);
-            Quaternion j = this.clone.transform.rotation;
-            j.eulerAngles = g; 
-            this.clone.transform.rotation = j;
+            Vector3 v = new Vector3(90, 0, 0);
+            Quaternion q = this.clone.transform.rotation;
+            q.eulerAngles = v; 
+            this.clone.transform.rotation = q;
         }
         
         this.clonetext.GetComponent<NameText>()._target_tran = this.clone.transform;
@@ -113,8 +113,7 @@ public class SpawnPrefab : MonoBehaviour
     }
     public virtual void Moneybags_respawn()
     {
-        GameObject mon = null;
-        mon = (GameObject)Network.Instantiate(this.moneybag_obj, this.moneybag_resp1.position, this.moneybag_resp1.rotation, 0);
+        GameObject mon = (GameObject)Network.Instantiate(this.moneybag_obj, this.moneybag_resp1.position, this.moneybag_resp1.rotation, 0);
         ((flag)mon.GetComponent(typeof(flag))).enabled = true;
         mon = (GameObject)Network.Instantiate(this.moneybag_obj, this.moneybag_resp2.position, this.moneybag_resp2.rotation, 0);
         ((flag)mon.GetComponent(typeof(flag))).enabled = true;

@@ -73,7 +73,7 @@ public class Turial : MonoBehaviour
 		this.life = this.life - damage;
 		// Death at zero or below stops sound and firing and hides the turret; dead also ends
 		// _Update.
-		if (this.life <= (float) 0) {
+		if (this.life <= 0) {
 			this.dead = true;
 			this.a_shoot.Stop();
 			this.fire = false;

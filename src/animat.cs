@@ -26,10 +26,10 @@ public class Animat : MonoBehaviour
 				// желательно сделать одно хранилище на стороне как при неимении респавнов
 	public GameObject sklad;
 	//	жизнь бота
-	public float life = (float)100;
+	public float life = 100;
 	
 	//	при аторая жизнь лучше костыля вряд ли  придумаем, бот впадает в панику когда жизней ниже
-	public float low_live = (float)40;
+	public float low_live = 40;
 	
 	//	при достижении определенного уровня жизни бот начинает терять остатки крови
 	public bool critic_life;
@@ -45,9 +45,9 @@ public class Animat : MonoBehaviour
 	public float radius_radar = 8f;
 	//	радиус обзора
 	public float radius_see = 8f;
-	public LayerMask Radar_layer = (LayerMask)256;
-	public LayerMask enemy_layer = (LayerMask)512;
-	public LayerMask flags_layer = (LayerMask)2048;
+	public LayerMask Radar_layer = 256;
+	public LayerMask enemy_layer = 512;
+	public LayerMask flags_layer = 2048;
 	public float k1 = 20f;
 	public float k2 = 6f;
 	public float k3 = 1f;
@@ -56,8 +56,8 @@ public class Animat : MonoBehaviour
 	private Vector3 moveDirection = Vector3.zero;
 
 	//	направления лучей радара
-	private Vector3[] look = new Vector3[] {new Vector3(1, (float)0, (float)0), new Vector3(0.8660254f, (float)0, 0.5f), new Vector3(0.5f, (float)0, 0.8660254f), new Vector3((float)0, (float)0, 1), new Vector3(-1, (float)0, (float)0), new Vector3(-0.8660254f, (float)0, 0.5f), new Vector3(-0.5f, (float)0, 0.8660254f), new Vector3(-0.8660254f, (float)0, -0.5f), new Vector3(-0.5f, (float)0, -0.8660254f), new Vector3((float)0, (float)0, -1), new Vector3(0.8660254f, (float)0, -0.5f), new Vector3(0.5f, (float)0, -0.8660254f)};
-	private Vector3 tmpTran;
+	private Vector3[] look = new Vector3[] {new Vector3(1, 0, 0), new Vector3(0.8660254f, 0, 0.5f), new Vector3(0.5f, 0, 0.8660254f), new Vector3(0, 0, 1), new Vector3(-1, 0, 0), new Vector3(-0.8660254f, 0, 0.5f), new Vector3(-0.5f, 0, 0.8660254f), new Vector3(-0.8660254f, 0, -0.5f), new Vector3(-0.5f, 0, -0.8660254f), new Vector3(0, 0, -1), new Vector3(0.8660254f, 0, -0.5f), new Vector3(0.5f, 0, -0.8660254f)};
+	private Vector3 tmpPos;
 	
 	//	бот стоит на земле
 	private bool grounded;
@@ -78,15 +78,15 @@ public class Animat : MonoBehaviour
 	public bool onmina;
 
 public virtual void  Creat_body (){
-		GameObject nebo = (GameObject)UnityEngine.Object.Instantiate(telo_kuski, transform.position, transform.rotation);
-		Destroy(nebo, (float)5);
+		GameObject body = (GameObject)UnityEngine.Object.Instantiate(telo_kuski, transform.position, transform.rotation);
+		Destroy(body, 5);
 	}
 		
 		
 		// остановка бот
 		public virtual System.Collections.IEnumerator Stay (){
 		stop = true;
-		yield return new WaitForSeconds((float)1);
+		yield return new WaitForSeconds(1);
 		stop = false;
 	}
 		
@@ -112,7 +112,7 @@ public virtual void  Creat_body (){
 
 public virtual void  _Start (){
 	
-	this.life = (float)100;
+	this.life = 100;
 	
 	//	нет сожалению но мы решили что стрелять будем только тогда когда в прицеле, 
 				// там и прицла то нет, но это пока
@@ -122,7 +122,7 @@ public virtual void  _Start (){
 	if (respawn) transform.position = respawn.transform.position;
 	// Restores the model offset saved in Start, undoing the far-off placement used when a bot dies
 	// with life below -10.
-	_model.transform.localPosition = this.tmpTran;
+	_model.transform.localPosition = this.tmpPos;
 	
 	//	сбрасываем состояние бота
 	this.goNaG = Vector3.zero;
@@ -144,14 +144,12 @@ public virtual void  _Start (){
 }
 
 /// <summary>
-/// Order matters: the gun must be parented and tmpTran saved before _Start, which moves the model
+/// Order matters: the gun must be parented and tmpPos saved before _Start, which moves the model
 /// and relies on gun_scr being set.
 /// </summary>
 public virtual void  Start (){
-	Manager_prefab manager = null;
-	
 	//	получаем список префабов и там раскаываем что нам ниужно
-	manager = (Manager_prefab) GameObject.FindWithTag("Prefab_manager").GetComponent(typeof (Manager_prefab));
+	Manager_prefab manager = (Manager_prefab) GameObject.FindWithTag("Prefab_manager").GetComponent(typeof (Manager_prefab));
 		
 		//	префаб кровинки
 	this.blood_splash = manager.blood_splash;
@@ -171,7 +169,7 @@ public virtual void  Start (){
 	this._spinaup = GameObject.Find((((this.gameObject).name + "/") + (_model).name) + "/Bip01/Bip01 taz/Bip01 spina/Bip01 spinaup");
 	
 	// Saved once at startup; every later _Start puts the model back to this local position.
-	this.tmpTran = this._model.transform.localPosition;
+	this.tmpPos = this._model.transform.localPosition;
 	this._Start();
 }
 
@@ -180,10 +178,10 @@ public virtual void  Start (){
 /// blended with a fraction of the last direction.
 /// </summary>
 public virtual void  Search_path (){
-	Vector3 direction = new Vector3((float)0, (float)0, (float)0);
+	Vector3 direction = new Vector3(0, 0, 0);
 	RaycastHit hit = new RaycastHit();
 	Vector3 move_search;
-	Vector3 currentPosition = this.transform.position - new Vector3((float)0, (float)0.7, (float)0);
+	Vector3 currentPosition = this.transform.position - new Vector3(0, 0.7f, 0);
 	Vector3 targetPosition = cel.transform.position;
 	targetPosition.y = currentPosition.y;
 	// Keeps k3 of the previous heading as momentum; if it has grown past 550 it is dropped so one
@@ -195,9 +193,9 @@ public virtual void  Search_path (){
 	foreach (Vector3 i in look) {
 		// The rays are level, whatever height the bot stands at.
 		if (Physics.Raycast(currentPosition, i, out hit, this.radius_radar, (int)this.Radar_layer)) {
-			Vector3 os = hit.point;
-			os.y = currentPosition.y;
-			hit.point = os;
+			Vector3 point = hit.point;
+			point.y = currentPosition.y;
+			hit.point = point;
 			move_search = currentPosition - hit.point;
 			// Repulsion falls off as 1/d²: with k1 = 20, a wall 1 unit away pushes with 20, one 2
 			// units away with 5.
@@ -215,7 +213,7 @@ public virtual void  Search_path (){
 	// none.
 	int rnd = Random.Range(0, 15);
 	if (rnd < 12) {
-		this.goNaG += this.look[rnd] * (float)5;
+		this.goNaG += this.look[rnd] * 5;
 	}
 }
 
@@ -234,7 +232,7 @@ public virtual void  Look_around (){
 		foreach (Collider en in enemies) {
 			if (en) {
 				delta = currentPosition - en.transform.position;
-				delta.y = (float)0;
+				delta.y = 0;
 				delta = this.k4 * delta.normalized / delta.magnitude;
 				this.goNaG += delta;
 			}
@@ -269,7 +267,7 @@ public virtual void  Look_around (){
 			enemies = Physics.OverlapSphere(transform.position, this.radius_see / 2, (int)this.flags_layer);
 			foreach (Collider ef in enemies) {
 				// Only flags that nobody carries and that no base has collected are candidates.
-				if ((ef && ! (distance_to_enemy_target <= Vector3.Distance(transform.position, ef.transform.position))) && ! ((flag) ef.GetComponent(typeof (flag)) as flag).tached && ! ((flag) ef.GetComponent(typeof (flag)) as flag).collect_vragi && ! ((flag) ef.GetComponent(typeof (flag)) as flag).collect_svoi) {
+				if ((ef && ! (distance_to_enemy_target <= Vector3.Distance(transform.position, ef.transform.position))) && ! (ef.GetComponent(typeof (flag)) as flag).tached && ! (ef.GetComponent(typeof (flag)) as flag).collect_vragi && ! (ef.GetComponent(typeof (flag)) as flag).collect_svoi) {
 					distance_to_enemy_target = Vector3.Distance(transform.position, ef.transform.position);
 					enemy_target = ef;
 				}
@@ -292,7 +290,7 @@ public virtual void  Look_around (){
 public virtual System.Collections.IEnumerator Blooding (){
 		while (critic_life) {
 			if (this.grounded) {
-				blood_splash.transform.position = (transform.position - new Vector3((float)0, 0.9F, (float)0));
+				blood_splash.transform.position = (transform.position - new Vector3(0, 0.9F, 0));
 				blood_splash.Emit();
 			}
 			yield return new WaitForSeconds(.5F);
@@ -305,7 +303,7 @@ public virtual void  GetDamage ( float damage ){
 	// guards against starting Blooding again.
 	if (!(this.life >= this.low_live)) {
 		bool fire_ragdoll = false;
-		if (!(this.life > (float)0)) {
+		if (!(this.life > 0)) {
 			this.critic_life = false;
 			this.dead = true;
 			
@@ -320,8 +318,8 @@ public virtual void  GetDamage ( float damage ){
 			}
 			// Overkill below -10 hides the model far away and spawns a gib body instead; a mine
 			// kill in -10..0 asks for a launched ragdoll.
-			if (!(this.life >= -(float)10)) {
-				_model.transform.localPosition = new Vector3((float)100, (float)200, (float)100);
+			if (!(this.life >= -10)) {
+				_model.transform.localPosition = new Vector3(100, 200, 100);
 				this.Creat_body();
 			}
 			else 
@@ -357,7 +355,7 @@ public virtual System.Collections.IEnumerator goTo (){
 			if (this.onmina) {
 				// A mine hit sets a one-time upward speed of 16, then the flag is cleared so the
 				// jump happens once.
-				this.moveDirection.y = (float)16;
+				this.moveDirection.y = 16;
 				this.onmina = false;
 			}
 			
@@ -384,16 +382,16 @@ public virtual System.Collections.IEnumerator _Update (){
 
 public virtual void  LateUpdate (){
 				//	это у нас вместо анимации, хотя если было бы время
-	Vector3 saveRot = new Vector3((float)0, (float)0, (float)0);
-	Vector3 dir = new Vector3((float)0, (float)0, (float)0);
-	Vector3 one = new Vector3((float)0, (float)0, (float)0);
+	Vector3 saveRot = new Vector3(0, 0, 0);
+	Vector3 dir = new Vector3(0, 0, 0);
+	Vector3 aim = new Vector3(0, 0, 0);
 	dir = this.moveDirection;
-	dir.y = (float)0;
-	one = this.gunVector - this.transform.position;
-	one.y = (float)0;
+	dir.y = 0;
+	aim = this.gunVector - this.transform.position;
+	aim.y = 0;
 	// Stands idle when speed is at most 10 % of speed; otherwise runs forward if aim and movement
 	// are within 90°, else runs backward facing away from motion.
-	if (!(this.moveDirection.magnitude <= 0.1F * this.speed)) if (!(Vector3.Angle(dir, one) > 90)) {
+	if (!(this.moveDirection.magnitude <= 0.1F * this.speed)) if (!(Vector3.Angle(dir, aim) > 90)) {
 		this._model.animation.Play("run");
 		transform.LookAt(transform.position + this.moveDirection);
 	}
@@ -408,11 +406,11 @@ public virtual void  LateUpdate (){
 		this._model.animation.Play("idle");
 		// No LookAt set the yaw this frame: this undoes the turn below, so a standing bot keeps its
 		// heading.
-		transform.eulerAngles = new Vector3((float)0, transform.eulerAngles.y+90, (float)0);
+		transform.eulerAngles = new Vector3(0, transform.eulerAngles.y+90, 0);
 	}
 	
 	//	тут никакая не анимация, тут устанавливаем угол поовората (можно одной строкой но нужно сохранить Y)
-				transform.eulerAngles = new Vector3((float)0, transform.eulerAngles.y-90, (float)0);
+				transform.eulerAngles = new Vector3(0, transform.eulerAngles.y-90, 0);
 	
 	//	вычисляе позицию на которую надо повернуться, я клятый идиот плохо изучил вектора, поэтом здесь полно лишних действий
 				saveRot = this._spinaup.transform.eulerAngles;

@@ -28,12 +28,12 @@ public class baza_svoi : MonoBehaviour
 	{
 		GUI.Label(new Rect(330, 560, 150, 60), logoImage);
 		GUI.Label(new Rect(0, 300, 80, 60), HudMoneyBags);
-		GUI.Label(new Rect(50, 305, 90, 60), (("" + kol_box_vragi) + "\n\n") + kol_box_svoi);
+		GUI.Label(new Rect(50, 305, 90, 60), kol_box_vragi + "\n\n" + kol_box_svoi);
 		GUI.Label(new Rect(650, scrheight + 60, 30, 30), HudAmmoIcon[toolbarInt2]);
 		GUI.Label(new Rect(0, scrheight + 60, 160, 30), LifeAndMoney);
 		if (player != null)
 		{
-			GUI.Label(new Rect(30, scrheight + 65, 100, 20), ((((("" + player.life) + "") + "") + "          ") + money));
+			GUI.Label(new Rect(30, scrheight + 65, 100, 20), player.life + "          " + money);
 		}
 		if (showmenu)
 		{
@@ -48,7 +48,7 @@ public class baza_svoi : MonoBehaviour
 			GUI.Label(new Rect(sw / 2 + 55, sh / 2 - 39, 90, 22), "Damage : 48");
 			GUI.Label(new Rect(sw / 2 + 55, sh / 2 - 21, 90, 22), "Shots  : 15");
 			GUI.Label(new Rect(sw / 2 + 55, sh / 2 - 3, 90, 22), "Cost   : 1000$");
-			if ((GUI.changed && player_gun._gun_id != toolbarInt))
+			if (GUI.changed && player_gun._gun_id != toolbarInt)
 			{
 				if (toolbarInt == 0)
 				{
@@ -76,21 +76,21 @@ public class baza_svoi : MonoBehaviour
 				money -= 50;
 				player_gun.count_bomb += 1;
 			}
-			GUI.Label(new Rect(sw / 2 - 85, sh / 2 + 108, 90, 22), ("Count : " + player_gun.count_bomb));
+			GUI.Label(new Rect(sw / 2 - 85, sh / 2 + 108, 90, 22), "Count : " + player_gun.count_bomb);
 			GUI.Label(new Rect(sw / 2 - 85, sh / 2 + 126, 90, 22), "Cost : 50$");
 			if (GUI.Button(new Rect(sw / 2, sh / 2 + 30, 80, 80), mine) && money >= 50)
 			{
 				money -= 50;
 				player_gun.count_min += 1;
 			}
-			GUI.Label(new Rect(sw / 2 + 5, sh / 2 + 108, 90, 22), ("Count : " + player_gun.count_min));
+			GUI.Label(new Rect(sw / 2 + 5, sh / 2 + 108, 90, 22), "Count : " + player_gun.count_min);
 			GUI.Label(new Rect(sw / 2 + 5, sh / 2 + 126, 90, 22), "Cost : 50$");
 			if (GUI.Button(new Rect(sw / 2 + 140, sh / 2 - 140, 45, 18), closeBottom))
 			{
 				showmenu = false;
 			}
 		}
-		GUI.Label(new Rect(Input.mousePosition.x - 20, (float)(Screen.height - Input.mousePosition.y - 20), 40, 40), cursor);
+		GUI.Label(new Rect(Input.mousePosition.x - 20, Screen.height - Input.mousePosition.y - 20, 40, 40), cursor);
 	}
 	public virtual IEnumerator Give_Money(bool svoi)
 	{
@@ -120,11 +120,11 @@ public class baza_svoi : MonoBehaviour
 			if (svoi)
 			{
 				kol_box_svoi += 1;
-				PlayerPrefs.SetInt("Collect_moneybag", (PlayerPrefs.GetInt("Collect_moneybag", 0) + 1));
+				PlayerPrefs.SetInt("Collect_moneybag", PlayerPrefs.GetInt("Collect_moneybag", 0) + 1);
 				if (kol_box_svoi == 4)
 				{
 					PlayerPrefs.SetInt("Greed", 1);
-					((shooting)player.gun.GetComponent(typeof(shooting))).achiv = ((shooting)player.gun.GetComponent(typeof(shooting))).achiv + "GREED is unlock! ";
+					((shooting)player.gun.GetComponent(typeof(shooting))).achiv += "GREED is unlock! ";
 				}
 			}
 			else
@@ -146,9 +146,9 @@ public class baza_svoi : MonoBehaviour
 		kol_box_svoi = 0;
 		kol_box_vragi = 0;
 		showmenu = false;
-		sw = ((ushort)(Screen.width));
-		sh = ((ushort)(Screen.height));
-		scrheight = ((ushort)(Screen.height - 90));
+		sw = (ushort)Screen.width;
+		sh = (ushort)Screen.height;
+		scrheight = (ushort)(Screen.height - 90);
 	}
 	
 }

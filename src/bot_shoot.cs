@@ -57,9 +57,9 @@ public class bot_shoot : MonoBehaviour {
 	public void Start()
 	{
 		// Needs an object tagged Prefab_manager with a Manager_prefab, or this throws.
-		Manager_prefab manager_S = ((Manager_prefab) GameObject.FindWithTag("Prefab_manager").GetComponent(typeof(Manager_prefab)));
-		Projectile_manager_obj = manager_S.Projectile_manager_obj;
-		Projectile_manager_script = ((Projectile_manager) Projectile_manager_obj.GetComponent(typeof(Projectile_manager)));
+		Manager_prefab manager = (Manager_prefab) GameObject.FindWithTag("Prefab_manager").GetComponent(typeof(Manager_prefab));
+		Projectile_manager_obj = manager.Projectile_manager_obj;
+		Projectile_manager_script = (Projectile_manager) Projectile_manager_obj.GetComponent(typeof(Projectile_manager));
 	}
 
 

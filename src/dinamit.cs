@@ -38,16 +38,15 @@ public class dinamit : MonoBehaviour
 	{
 		on_ready = false;
 		if (!networkView.isMine) rigidbody.isKinematic = true;
-		Manager_prefab mn_pref = null;
-		mn_pref = ((Manager_prefab)(GameObject.FindWithTag("Prefab_manager").GetComponent(typeof(Manager_prefab))));
-		explosion = mn_pref.explosion;
-		smoke = mn_pref.smoke;
-		a_explos = mn_pref.a_explos;
-		blood = mn_pref.blood;
-		bomb = mn_pref.bomb;
+		Manager_prefab manager = (Manager_prefab)GameObject.FindWithTag("Prefab_manager").GetComponent(typeof(Manager_prefab));
+		explosion = manager.explosion;
+		smoke = manager.smoke;
+		a_explos = manager.a_explos;
+		blood = manager.blood;
+		bomb = manager.bomb;
 		emiter = explosion.GetComponentsInChildren<ParticleEmitter>();
-		blood_emiter = (blood.GetComponent(typeof(ParticleEmitter))) as ParticleEmitter;
-		smoke_emiter = (smoke.GetComponent(typeof(ParticleEmitter))) as ParticleEmitter;
+		blood_emiter = blood.GetComponent(typeof(ParticleEmitter)) as ParticleEmitter;
+		smoke_emiter = smoke.GetComponent(typeof(ParticleEmitter)) as ParticleEmitter;
 	}
 	
 	public virtual IEnumerator Wait_bomb()
@@ -56,9 +55,9 @@ public class dinamit : MonoBehaviour
 		gameObject.tag = "bomb";
 	}
 	
-	public virtual void Visible(bool @bool)
+	public virtual void Visible(bool visible)
 	{
-		_model.renderer.enabled = @bool;
+		_model.renderer.enabled = visible;
 	}
 	
 	[RPC]
@@ -96,8 +95,7 @@ public class dinamit : MonoBehaviour
 	}
 	public virtual IEnumerator Damage()
 	{
-		Collider[] colliders = null;
-		colliders = Physics.OverlapSphere(transform.position, _radius / 2, destroy_layer);
+		Collider[] colliders = Physics.OverlapSphere(transform.position, _radius / 2, destroy_layer);
 		for (int i = 0;
 		i < colliders.Length; i++) 
 		{
@@ -111,12 +109,11 @@ public class dinamit : MonoBehaviour
 				{
 					DropItem(hit.gameObject.transform);
 				}
-				networkView.RPC("Destroy_obj", RPCMode.AllBuffered, new object[]{(((NetworkView)(hit.gameObject.GetComponent(typeof(NetworkView)))) as NetworkView).viewID});
+				networkView.RPC("Destroy_obj", RPCMode.AllBuffered, new object[]{((NetworkView)hit.gameObject.GetComponent(typeof(NetworkView))).viewID});
 				
 			}
 		}
 		int damage_proc;
-		damage_proc = default(int);
 		colliders = Physics.OverlapSphere(transform.position, _radius, damage_layer);
 		for (int i = 0;
 		i < colliders.Length; i++) 
@@ -146,7 +143,7 @@ public class dinamit : MonoBehaviour
 							if (PlayerPrefs.GetInt("Bomb_kills", 0) == 50)
 							{
 								PlayerPrefs.SetInt("Bomberman", 1);
-								((shooting)((FPSWalker)parent.GetComponent(typeof(FPSWalker))).gun.GetComponent(typeof(shooting))).achiv = ((shooting)((FPSWalker)parent.GetComponent(typeof(FPSWalker))).gun.GetComponent(typeof(shooting))).achiv + "BOMBERMAN is unlock! ";
+								((shooting)((FPSWalker)parent.GetComponent(typeof(FPSWalker))).gun.GetComponent(typeof(shooting))).achiv += "BOMBERMAN is unlock! ";
 							}
 						}
 						else
@@ -158,7 +155,7 @@ public class dinamit : MonoBehaviour
 							}
 						}
 					}
-					((FPSWalker)(hitgo.GetComponent(typeof(FPSWalker)))).networkView.RPC("GetDamage", RPCMode.All, new object[]{hit_life - damage_proc * damage});
+					((FPSWalker)hitgo.GetComponent(typeof(FPSWalker))).networkView.RPC("GetDamage", RPCMode.All, new object[]{hit_life - damage_proc * damage});
 				}
 				else
 				{
@@ -172,7 +169,7 @@ public class dinamit : MonoBehaviour
 							if (PlayerPrefs.GetInt("Bomb_kills", 0) == 50)
 							{
 								PlayerPrefs.SetInt("Bomberman", 1);
-								((shooting)((FPSWalker)parent.GetComponent(typeof(FPSWalker))).gun.GetComponent(typeof(shooting))).achiv = ((shooting)((FPSWalker)parent.GetComponent(typeof(FPSWalker))).gun.GetComponent(typeof(shooting))).achiv + "BOMBERMAN is unlock! ";
+								((shooting)((FPSWalker)parent.GetComponent(typeof(FPSWalker))).gun.GetComponent(typeof(shooting))).achiv += "BOMBERMAN is unlock! ";
 							}
 						}
 						((Animat)hit.gameObject.GetComponent(typeof(Animat))).GetDamage(damage_proc * damage);
@@ -207,7 +204,7 @@ public class dinamit : MonoBehaviour
 		yield return null;
 		yield return null;
 		yield return null;
-		Network.RemoveRPCs(((NetworkView)(GetComponent(typeof(NetworkView)))).viewID);
+		Network.RemoveRPCs(((NetworkView)GetComponent(typeof(NetworkView))).viewID);
 		Network.Destroy(gameObject);
 	}
 	[RPC]

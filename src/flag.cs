@@ -34,7 +34,7 @@ public class flag : MonoBehaviour
 	/// </summary>
 	public virtual System.Collections.IEnumerator Wait_flag()
 	{
-		yield return new WaitForSeconds((float)1);
+		yield return new WaitForSeconds(1);
 		gameObject.tag = "flag";
 	}
 
@@ -106,12 +106,12 @@ public class flag : MonoBehaviour
 	[RPC]
 	public virtual void GetBag(NetworkViewID gunID)
 	{
-		Transform val = NetworkView.Find(gunID).transform;
+		Transform gun = NetworkView.Find(gunID).transform;
 		tached = true;
 		rigidbody.isKinematic = true;
 		collider.isTrigger = true;
-		transform.position = val.position;
-		transform.parent = val;
+		transform.position = gun.position;
+		transform.parent = gun;
 	}
 
 	/// <summary>

@@ -23,19 +23,16 @@ public class mina : MonoBehaviour
 	[RPC]
 	public virtual void Detanate(bool kill)
 	{
-		checked
+		if (kill && parent && networkView.isMine)
 		{
-			if (kill && (bool)(UnityEngine.Object)parent && networkView.isMine)
-			{
-				((FPSWalker)parent.GetComponent(typeof(FPSWalker))).scoreBoard_scr.LocalPlayerHasKilled(false);
-				((FPSWalker)parent.GetComponent(typeof(FPSWalker))).baza.money = ((FPSWalker)parent.GetComponent(typeof(FPSWalker))).baza.money + 100;
-				PlayerPrefs.SetInt("Bomb_kills", PlayerPrefs.GetInt("Bomb_kills", 0) + 1);
-			}
-			// The shared explosion prefab is moved here and emitted rather than instantiated.
-			explosion.transform.position = transform.position;
-			explosion.particleEmitter.Emit();
-			AudioSource.PlayClipAtPoint(a_explos.clip, gameObject.transform.position);
+			((FPSWalker)parent.GetComponent(typeof(FPSWalker))).scoreBoard_scr.LocalPlayerHasKilled(false);
+			((FPSWalker)parent.GetComponent(typeof(FPSWalker))).baza.money += 100;
+			PlayerPrefs.SetInt("Bomb_kills", PlayerPrefs.GetInt("Bomb_kills", 0) + 1);
 		}
+		// The shared explosion prefab is moved here and emitted rather than instantiated.
+		explosion.transform.position = transform.position;
+		explosion.particleEmitter.Emit();
+		AudioSource.PlayClipAtPoint(a_explos.clip, gameObject.transform.position);
 	}
 
 	public virtual void Main()

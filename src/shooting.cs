@@ -189,10 +189,9 @@ public class shooting : MonoBehaviour
     /// </summary>
     public virtual void Start()
     {
-        Manager_prefab manager_Prefab = null;
-        manager_Prefab =
+        Manager_prefab manager =
             (Manager_prefab)GameObject.FindWithTag("Prefab_manager").GetComponent(typeof(Manager_prefab));
-        this.Projectile_manager_obj = manager_Prefab.Projectile_manager_obj;
+        this.Projectile_manager_obj = manager.Projectile_manager_obj;
         this.Projectile_manager_script =
             (Projectile_manager)this.Projectile_manager_obj.GetComponent(typeof(Projectile_manager));
         if (this.networkView.isMine)
@@ -466,12 +465,12 @@ public class shooting : MonoBehaviour
     [RPC]
     public virtual void GetBomb(NetworkViewID bombID)
     {
-        Transform transform = NetworkView.Find(bombID).transform;
-        transform.rigidbody.isKinematic = true;
-        transform.collider.isTrigger = true;
-        transform.rigidbody.velocity = Vector3.zero;
-        transform.position = this.transform.position;
-        transform.parent = this.transform;
+        Transform bomb = NetworkView.Find(bombID).transform;
+        bomb.rigidbody.isKinematic = true;
+        bomb.collider.isTrigger = true;
+        bomb.rigidbody.velocity = Vector3.zero;
+        bomb.position = this.transform.position;
+        bomb.parent = this.transform;
     }
 
     /// <summary>

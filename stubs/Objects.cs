@@ -91,9 +91,7 @@ namespace UnityEngine
         public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         public T GetComponent<T>() where T : Component => (T)GetComponent(typeof(T));
 
-        public Component[] GetComponentsInChildren(Type type) =>
-            Tree().SelectMany(o => o.components).Where(c => type.IsInstanceOfType(c)).ToArray();
-        public T[] GetComponentsInChildren<T>() where T : Component => GetComponentsInChildren(typeof(T)).Cast<T>().ToArray();
+        public T[] GetComponentsInChildren<T>() where T : Component => Tree().SelectMany(o => o.components).OfType<T>().ToArray();
 
         internal void SendMessage(string message, object[] args, bool require)
         {

@@ -13,11 +13,5 @@ namespace UnityScript.Lang
         public int length => items.Count;
         public void Add(object value) { items.Add(value); }
         public System.Array ToBuiltin(Type type) => items.ToArray(type);
-        public static implicit operator Array(System.Array values)
-        {
-            var a = new Array();
-            a.items.AddRange(values);
-            return a;
-        }
     }
 }
