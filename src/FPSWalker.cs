@@ -98,7 +98,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
         critic_life = false;
         ((shooting)gun.GetComponent(typeof(shooting))).reload = false;
         _model.transform.localPosition = tmpPos;
-        this.networkView.RPC("SetAnimation", UnityEngine.RPCMode.Others, new System.Object[] { 1 });
+        this.networkView.RPC("SetAnimation", UnityEngine.RPCMode.Others, new System.Object[] { (int)_anim.idle });
     }
 
     public virtual void Start()
@@ -282,7 +282,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
                     moveDirection.y = jumpSpeed;
                     _model.animation.Stop();
                     _model.animation.Play("jump");
-                    _networkView.RPC("SetAnimation", UnityEngine.RPCMode.Others, 4);
+                    _networkView.RPC("SetAnimation", UnityEngine.RPCMode.Others, (int)_anim.jump);
                 }
             }
             if (onmina)
@@ -308,7 +308,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
                     {
                         if (!_model.animation.IsPlaying("run"))
                         {
-                            _networkView.RPC("SetAnimation", UnityEngine.RPCMode.Others, 2);
+                            _networkView.RPC("SetAnimation", UnityEngine.RPCMode.Others, (int)_anim.run);
                             _model.animation.Play("run");
                         }
                         _transform.LookAt(_transform.position + moveDirection);
@@ -317,7 +317,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
                     {
                         if (!_model.animation.IsPlaying("runback"))
                         {
-                            _networkView.RPC("SetAnimation", UnityEngine.RPCMode.Others, 3);
+                            _networkView.RPC("SetAnimation", UnityEngine.RPCMode.Others, (int)_anim.run_back);
                             _model.animation.Play("runback");
                         }
                         _transform.LookAt(_transform.position - moveDirection);
@@ -328,7 +328,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
                     if (!(_model.animation.IsPlaying("jump") || _model.animation.IsPlaying("idle")))
                     {
                         _model.animation.Stop();
-                        _networkView.RPC("SetAnimation", UnityEngine.RPCMode.Others, 1);
+                        _networkView.RPC("SetAnimation", UnityEngine.RPCMode.Others, (int)_anim.idle);
                         _model.animation.Play("idle");
                     }
                     _transform.LookAt(hit.point);
@@ -363,31 +363,31 @@ public class FPSWalker : UnityEngine.MonoBehaviour
     {
         switch (a)
         {
-            case 1:
+            case (int)_anim.idle:
                 {
                     _model.animation.Play("idle");
                     break;
                 }
 
-            case 2:
+            case (int)_anim.run:
                 {
                     _model.animation.Play("run");
                     break;
                 }
 
-            case 3:
+            case (int)_anim.run_back:
                 {
                     _model.animation.Play("runback");
                     break;
                 }
 
-            case 4:
+            case (int)_anim.jump:
                 {
                     _model.animation.Play("jump");
                     break;
                 }
 
-            case 5:
+            case (int)_anim.stop:
                 {
                     _model.animation.Stop();
                     break;
