@@ -18,7 +18,7 @@ public class CombatTests : Game
     static Transform View(Peer peer) { Peer.Current = peer; return Camera.main.transform; }
 
     [Fact]
-    public void J6_walk_jump_and_aim_and_the_other_peer_sees_the_run()
+    public void Walk_jump_and_aim_and_the_other_peer_sees_the_run()
     {
         var host = Lobby("Ann", "Host Game");
         var guest = Lobby("Bob", "Join Game");
@@ -54,7 +54,7 @@ public class CombatTests : Game
     }
 
     [Fact]
-    public void J7_the_view_key_switches_the_camera_pitch_between_90_and_60()
+    public void The_view_key_switches_the_camera_pitch_between_90_and_60()
     {
         var host = Lobby("Ann", "Host Game");
         var guest = Lobby("Bob", "Join Game");
@@ -71,7 +71,7 @@ public class CombatTests : Game
     }
 
     [Fact]
-    public void J8_fire_at_the_gun_rate_reload_when_empty_or_on_the_key_and_others_see_the_shots()
+    public void Fire_at_the_gun_rate_reload_when_empty_or_on_the_key_and_others_see_the_shots()
     {
         var host = Lobby("Ann", "Host Game");
         var guest = Lobby("Bob", "Join Game");
@@ -105,7 +105,7 @@ public class CombatTests : Game
     }
 
     [Fact]
-    public void J9_a_kill_pays_100_a_team_kill_costs_100_and_a_shot_camera_unlocks_KILL_MIHALKOV()
+    public void A_kill_pays_100_a_team_kill_costs_100_and_a_shot_camera_unlocks_KILL_MIHALKOV()
     {
         var host = Lobby("Ann", "Host Game");
         Lobby("Bob", "Join Game");
@@ -144,7 +144,7 @@ public class CombatTests : Game
     }
 
     [Fact]
-    public void J10_hurt_bleeds_under_35_dies_at_0_opens_the_market_respawns_and_gibs_under_minus_18()
+    public void Hurt_bleeds_under_35_dies_at_0_opens_the_market_respawns_and_gibs_under_minus_18()
     {
         var host = Lobby("Ann", "Host Game");
         var guest = Lobby("Bob", "Join Game");
@@ -179,10 +179,10 @@ public class CombatTests : Game
         Assert.Equal(V(200, 400, 200), bob._model.transform.localPosition);
     }
 
-    // ---- the rules the jobs rest on ----
+    // ---- rules and error paths ----
 
     [Fact]
-    public void Rule_a_self_hit_pays_nothing_and_scores_no_kill()
+    public void A_self_hit_pays_nothing_and_scores_no_kill()
     {
         var host = Lobby("Ann", "Host Game");
         var ann = Player(host);
@@ -194,7 +194,7 @@ public class CombatTests : Game
     }
 
     [Fact]
-    public void Rule_a_hit_kills_only_once_its_energy_reaches_the_life()
+    public void A_hit_kills_only_once_its_energy_reaches_the_life()
     {
         var host = Lobby("Ann", "Host Game");
         var guest = Lobby("Bob", "Join Game");
@@ -211,7 +211,7 @@ public class CombatTests : Game
     }
 
     [Fact]
-    public void Rule_the_reload_key_blocks_firing_for_2_seconds()
+    public void The_reload_key_blocks_firing_for_2_seconds()
     {
         var host = Lobby("Ann", "Host Game");
         var gun = Gun(host);
@@ -227,7 +227,7 @@ public class CombatTests : Game
     }
 
     [Fact]
-    public void Rule_buying_an_unknown_gun_changes_only_the_gun_id()
+    public void Buying_an_unknown_gun_changes_only_the_gun_id()
     {
         var host = Lobby("Ann", "Host Game");
         var gun = Gun(host);
@@ -241,7 +241,7 @@ public class CombatTests : Game
     }
 
     [Fact]
-    public void Rule_the_hundredth_death_unlocks_UNDEAD()
+    public void The_hundredth_death_unlocks_UNDEAD()
     {
         var host = Lobby("Ann", "Host Game");
         host.prefs["Dead"] = 99;
@@ -253,7 +253,7 @@ public class CombatTests : Game
     }
 
     [Fact]
-    public void Rule_jump_pushes_off_the_ground_only()
+    public void Jump_pushes_off_the_ground_only()
     {
         var host = Lobby("Ann", "Host Game");
         var ann = Player(host);

@@ -14,7 +14,7 @@ public class ItemTests : Game
         All<T>(peer).Single(c => c.networkView.viewID.ToString() == original.networkView.viewID.ToString());
 
     [Fact]
-    public void J11_walking_into_a_medkit_heals_50_and_takes_it_away()
+    public void Walking_into_a_medkit_heals_50_and_takes_it_away()
     {
         var host = Lobby("Ann", "Host Game");
         var client = Lobby("Bob", "Join Game");
@@ -36,7 +36,7 @@ public class ItemTests : Game
     }
 
     [Fact]
-    public void J12_a_bag_is_carried_thrown_counted_at_home_and_pays()
+    public void A_bag_is_carried_thrown_counted_at_home_and_pays()
     {
         var host = Lobby("Ann", "Host Game");
         var client = Lobby("Bob", "Join Game");
@@ -103,7 +103,7 @@ public class ItemTests : Game
     }
 
     [Fact]
-    public void J13_the_market_sells_guns_bombs_and_mines_and_closes()
+    public void The_market_sells_guns_bombs_and_mines_and_closes()
     {
         var host = Lobby("Ann", "Host Game");
         Assert.False(Shown(host, "________MARKET________"));
@@ -129,7 +129,7 @@ public class ItemTests : Game
     }
 
     [Fact]
-    public void J14_an_armed_bomb_blasts_the_crate_and_enemies_and_a_lying_one_is_picked_up()
+    public void An_armed_bomb_blasts_the_crate_and_enemies_and_a_lying_one_is_picked_up()
     {
         var host = Lobby("Ann", "Host Game");
         var client = Lobby("Bob", "Join Game");
@@ -191,7 +191,7 @@ public class ItemTests : Game
     }
 
     [Fact]
-    public void J14_rule_a_blast_pays_only_for_the_enemy_bots_it_kills()
+    public void A_blast_pays_only_for_the_enemy_bots_it_kills()
     {
         var host = Lobby("Ann", "Start Game");
         var (near, far) = (Bot(host, "Bot_v1"), Bot(host, "Bot_v2"));
@@ -222,7 +222,7 @@ public class ItemTests : Game
     }
 
     [Fact]
-    public void J15_a_green_mine_throws_a_red_player_up_and_a_killing_one_credits_its_owner()
+    public void A_green_mine_throws_a_red_player_up_and_a_killing_one_credits_its_owner()
     {
         var host = Lobby("Ann", "Host Game");
         var client = Lobby("Bob", "Join Game");
@@ -265,7 +265,7 @@ public class ItemTests : Game
     }
 
     [Fact]
-    public void J16_bots_fetch_a_free_bag_home_and_fire_at_an_enemy_in_sight()
+    public void Bots_fetch_a_free_bag_home_and_fire_at_an_enemy_in_sight()
     {
         var host = Lobby("Ann", "Start Game");
         var player = Player(host);
@@ -298,7 +298,7 @@ public class ItemTests : Game
     }
 
     [Fact]
-    public void J16_rule_a_bot_reloads_its_empty_gun_and_fires_on()
+    public void A_bot_reloads_its_empty_gun_and_fires_on()
     {
         var host = Lobby("Ann", "Start Game");
         var player = Player(host);
@@ -328,7 +328,7 @@ public class ItemTests : Game
     }
 
     [Fact]
-    public void J16_a_hurt_bot_bleeds_and_lays_mines_a_dead_one_drops_its_bag_and_comes_back()
+    public void A_hurt_bot_bleeds_and_lays_mines_a_dead_one_drops_its_bag_and_comes_back()
     {
         var host = Lobby("Ann", "Start Game");
         var (hurt, carrier, gibbed) = (Bot(host, "Bot_v1"), Bot(host, "Bot_v2"), Bot(host, "Bot_v3"));
@@ -382,7 +382,7 @@ public class ItemTests : Game
     }
 
     [Fact]
-    public void J17_the_turret_fires_at_a_red_player_coming_into_its_sight()
+    public void The_turret_fires_at_a_red_player_coming_into_its_sight()
     {
         var host = Lobby("Ann", "Host Game");
         var client = Lobby("Bob", "Join Game");
@@ -406,10 +406,10 @@ public class ItemTests : Game
         Assert.True(Shown(client, "Bob  kills 0  deaths 1"));
     }
 
-    // ---- the rules and error paths these rest on ----
+    // ---- rules and error paths ----
 
     [Fact]
-    public void J12_rule_a_bag_picked_up_rides_on_the_carriers_gun_on_every_peer_and_drops_when_he_dies()
+    public void A_bag_picked_up_rides_on_the_carriers_gun_on_every_peer_and_drops_when_he_dies()
     {
         var host = Lobby("Ann", "Host Game");
         var client = Lobby("Bob", "Join Game");
@@ -424,7 +424,7 @@ public class ItemTests : Game
     }
 
     [Fact]
-    public void J13_rule_buying_without_enough_money_changes_nothing()
+    public void Buying_without_enough_money_changes_nothing()
     {
         var host = Lobby("Ann", "Host Game");
         var (baza, gun) = Market(host, 999);
@@ -439,7 +439,7 @@ public class ItemTests : Game
     }
 
     [Fact]
-    public void J15_rule_a_green_mine_leaves_the_green_player_alone_but_hurts_a_red_bot()
+    public void A_green_mine_leaves_the_green_player_alone_but_hurts_a_red_bot()
     {
         var host = Lobby("Ann", "Start Game");
         var player = Player(host);
@@ -465,7 +465,7 @@ public class ItemTests : Game
     }
 
     [Fact]
-    public void J16_rule_a_bag_a_bot_carries_is_not_taken_by_the_player_running_into_it()
+    public void A_bag_a_bot_carries_is_not_taken_by_the_player_running_into_it()
     {
         var host = Lobby("Ann", "Start Game");
         var player = Player(host);

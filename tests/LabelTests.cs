@@ -5,7 +5,7 @@ using Xunit;
 public class LabelTests : Game
 {
     [Fact]
-    public void J20_each_character_carries_its_name_and_the_label_goes_with_it()
+    public void Each_character_carries_its_name_and_the_label_goes_with_it()
     {
         var peer = Lobby("Ann", "Start Game");
         var labels = All<NameText>(peer);

@@ -42,7 +42,7 @@ public class SessionTests : Game
     static int[] Layers(Peer peer) => All<FPSWalker>(peer).Select(w => w.gameObject.layer).OrderBy(l => l).ToArray();
 
     [Fact]
-    public void J1_splash_play_opens_the_arena_and_the_picture_opens_the_sponsor_page()
+    public void Splash_play_opens_the_arena_and_the_picture_opens_the_sponsor_page()
     {
         Peer.Reset();
         Arena.Register(true);
@@ -58,7 +58,7 @@ public class SessionTests : Game
     }
 
     [Fact]
-    public void J2_start_game_gives_the_arena_with_bots_bags_and_the_hud()
+    public void Start_game_gives_the_arena_with_bots_bags_and_the_hud()
     {
         var peer = Lobby("Ann", "Start Game");
         Assert.Equal(1, peer.loadedLevel);
@@ -76,7 +76,7 @@ public class SessionTests : Game
     }
 
     [Fact]
-    public void J3_host_game_is_a_server_without_bots_listed_on_the_master_server()
+    public void Host_game_is_a_server_without_bots_listed_on_the_master_server()
     {
         var peer = Lobby("Ann", "Host Game");
         Peer.Current = peer;
@@ -87,7 +87,7 @@ public class SessionTests : Game
     }
 
     [Fact]
-    public void J4_a_joining_peer_gets_the_red_side_and_both_see_both_players_and_the_bags()
+    public void A_joining_peer_gets_the_red_side_and_both_see_both_players_and_the_bags()
     {
         var (ann, bob) = Pair();
         Assert.Equal(1, bob.loadedLevel);
@@ -102,7 +102,7 @@ public class SessionTests : Game
     }
 
     [Fact]
-    public void J5_disconnect_goes_back_to_the_menu_and_takes_the_clients_along()
+    public void Disconnect_goes_back_to_the_menu_and_takes_the_clients_along()
     {
         var (ann, bob) = Pair();
         Click(ann, "Disconnect");
@@ -115,7 +115,7 @@ public class SessionTests : Game
     }
 
     [Fact]
-    public void J18_a_chat_line_reaches_every_peer_and_only_the_five_newest_stay()
+    public void A_chat_line_reaches_every_peer_and_only_the_five_newest_stay()
     {
         var (ann, bob) = Pair();
         Say(ann, "hi");
@@ -132,7 +132,7 @@ public class SessionTests : Game
     }
 
     [Fact]
-    public void J19_kills_and_deaths_of_each_player_show_on_every_peer()
+    public void Kills_and_deaths_of_each_player_show_on_every_peer()
     {
         var (ann, bob) = Pair();
         Score(bob, s => s.LocalPlayerDied());
@@ -144,10 +144,10 @@ public class SessionTests : Game
         }
     }
 
-    // ---- rules and error paths the jobs rest on ----
+    // ---- rules and error paths ----
 
     [Fact]
-    public void J4_rule_the_second_client_to_join_is_green_and_the_first_keeps_its_one_player()
+    public void The_second_client_to_join_is_green_and_the_first_keeps_its_one_player()
     {
         var (ann, bob) = Pair();
         var cid = Lobby("Cid", "Join Game");
@@ -158,7 +158,7 @@ public class SessionTests : Game
     }
 
     [Fact]
-    public void J18_rule_enter_on_an_empty_chat_field_sends_nothing()
+    public void Enter_on_an_empty_chat_field_sends_nothing()
     {
         var (ann, bob) = Pair();
         Say(ann, "");
@@ -167,7 +167,7 @@ public class SessionTests : Game
     }
 
     [Fact]
-    public void J19_rule_a_team_kill_takes_one_kill_off()
+    public void A_team_kill_takes_one_kill_off()
     {
         var (ann, bob) = Pair();
         Score(bob, s => s.LocalPlayerHasKilled(true));
