@@ -74,7 +74,7 @@ public class FPSChat : MonoBehaviour {
 	public void ShowChatWindow()
 	{
 		playerName = PlayerPrefs.GetString("playerName", string.Empty);
-		if (string.IsNullOrEmpty(playerName) || playerName == string.Empty){
+		if (string.IsNullOrEmpty(playerName)){
 			// Integer Range excludes 999, so the suffix is 1 to 998.
 			playerName = "RandomName" + UnityEngine.Random.Range(1, 999);
 		}

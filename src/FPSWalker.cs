@@ -44,7 +44,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
     public UnityEngine.GameObject name_red_text;
     public UnityEngine.Transform hand;
     public ushort dead_count;
-    private float h;
+    private float cam_height;
     public UnityEngine.GameObject _spinaup;
     private UnityEngine.Vector3 _vec;
 
@@ -74,9 +74,9 @@ public class FPSWalker : UnityEngine.MonoBehaviour
 
     private UnityEngine.Vector3 rot;
 
-    private UnityEngine.Vector3 rot2;
+    private UnityEngine.Vector3 move_dir;
 
-    private UnityEngine.Vector3 rot3;
+    private UnityEngine.Vector3 aim_dir;
 
     private bool moved;
 
@@ -221,7 +221,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
                 _cameratransform.rotation = qtmp;
             }
             cam_shift2 = 0;
-            h += 4;
+            cam_height += 4;
         }
         else
         {
@@ -241,7 +241,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
                 _cameratransform.rotation = qtmp;
             }
             cam_shift2 = cam_shift;
-            h -= 4;
+            cam_height -= 4;
         }
     }
 
@@ -300,11 +300,11 @@ public class FPSWalker : UnityEngine.MonoBehaviour
                 rot = _transform.eulerAngles;
                 if (moved)
                 {
-                    rot2 = moveDirection;
-                    rot2.y = 0;
-                    rot3 = hit.point - _transform.position;
-                    rot3.y = 0;
-                    if (!(UnityEngine.Vector3.Angle(rot2, rot3) > 90))
+                    move_dir = moveDirection;
+                    move_dir.y = 0;
+                    aim_dir = hit.point - _transform.position;
+                    aim_dir.y = 0;
+                    if (!(UnityEngine.Vector3.Angle(move_dir, aim_dir) > 90))
                     {
                         if (!_model.animation.IsPlaying("run"))
                         {
@@ -345,7 +345,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
                     cam_pos = _cameratransform.position;
                     cam_pos.x = vec;
                     _cameratransform.position = cam_pos;
-                    vec = UnityEngine.Mathf.SmoothDamp(_cameratransform.position.y, _vec.y + h, ref velocity.y, smoothTime);
+                    vec = UnityEngine.Mathf.SmoothDamp(_cameratransform.position.y, _vec.y + cam_height, ref velocity.y, smoothTime);
                     cam_pos = _cameratransform.position;
                     cam_pos.y = vec;
                     _cameratransform.position = cam_pos;
@@ -446,7 +446,7 @@ public class FPSWalker : UnityEngine.MonoBehaviour
         critic_life = false;
         controller = (UnityEngine.CharacterController)GetComponent(typeof(UnityEngine.CharacterController));
         _networkView = this.networkView;
-        h = 14;
+        cam_height = 14;
         vid = true;
         _transform = transform;
     }

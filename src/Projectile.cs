@@ -18,10 +18,10 @@ public class Projectile
 	}
 
 	/// <summary>
-	/// par_type fills p_ismine, which marks bullets fired by the local player; only those deal
+	/// ismine fills p_ismine, which marks bullets fired by the local player; only those deal
 	/// damage and award kills.
 	/// </summary>
-	public Projectile(Vector3 pos, Vector3 vel, float life, float slife, float ener, GameObject par, bool par_type)
+	public Projectile(Vector3 pos, Vector3 vel, float life, float slife, float ener, GameObject par, bool ismine)
 	{
 		p_position = pos;
 		p_velocity = vel;
@@ -29,7 +29,7 @@ public class Projectile
 		p_s_life = slife;
 		p_energy = ener;
 		p_parent = par;
-		p_ismine = par_type;
+		p_ismine = ismine;
 	}
 
 	public Vector3 p_position;

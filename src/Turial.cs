@@ -87,8 +87,6 @@ public class Turial : MonoBehaviour
 	public virtual void  Look_around (){
 		float distance_to_enemy_target = this.radius_see + 1;
 		Collider enemy = null;
-		Vector3 delta;
-		Vector3 currentPosition = transform.position;
 		Collider[] enemies = Physics.OverlapSphere(transform.position, radius_see, this.enemy_layer);
 		foreach (Collider el in enemies) {
 			if (el && !Physics.Linecast(transform.position, el.transform.position,this.Radar_layer) && !(distance_to_enemy_target <= Vector3.Distance(transform.position, el.transform.position))) {
