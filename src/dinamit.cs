@@ -204,7 +204,7 @@ public class dinamit : MonoBehaviour
 		yield return null;
 		yield return null;
 		yield return null;
-		Network.RemoveRPCs(((NetworkView)GetComponent(typeof(NetworkView))).viewID);
+		Network.RemoveRPCs(networkView.viewID);
 		Network.Destroy(gameObject);
 	}
 	[RPC]
